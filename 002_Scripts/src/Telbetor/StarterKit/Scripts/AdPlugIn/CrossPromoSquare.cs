@@ -1,0 +1,68 @@
+using UnityEngine;
+
+namespace TORDATRA.TelbetorStarterKit
+{
+    public class CrossPromoSquare : MonoBehaviour
+    {
+	    private bool _isShowingSquare;
+	    private Camera _uiCamera;
+
+        private void Awake()
+        {
+	        var canvas = GetComponentInParent<Canvas>().rootCanvas;
+	        _uiCamera = canvas.worldCamera;
+        }
+
+        private void OnEnable()
+        {
+	        PopupView.onPopupShow += OnPopupShow;
+        }
+
+        private void OnPopupShow()
+        {
+	        Hide();
+            PopupView.onPopupShow -= OnPopupShow;
+	        PopupView.onPopupClose += OnPopupClose;
+        }
+
+        private void OnPopupClose()
+        {
+            PopupView.onPopupClose -= OnPopupClose;
+            PopupView.onPopupShow += OnPopupShow;
+            if (SingletonMB<GameOverManager>.instance.lastAd == GameOverAd.CrossPromo)
+            {
+	            Show();
+            }
+        }
+        
+        private void OnDisable()
+        {
+	        PopupView.onPopupShow -= OnPopupShow;
+			Hide();
+        }
+
+        public void Show()
+        {
+	        if (SingletonMB<AdsManager>.instance.IsAdsDisabled())
+	        {
+		        return;
+	        }
+
+	        _isShowingSquare = true;
+	        
+	        Vector2 where = _uiCamera != null ? _uiCamera.WorldToScreenPoint(transform.position) : transform.position;
+        }
+
+        public void Hide()
+        {
+	        if (_isShowingSquare)
+	        {
+		        _isShowingSquare = false;
+		        var statsManager = SingletonMB<TelbetorSdkManager>.instance;
+				if (statsManager != null)
+				{
+				}
+	        }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using TORDATRA.TelbetorStarterKit;
+
+namespace CaldeLin
+{
+	public class DriftGachaButton : GachaButton<DriftGachaPopup> { }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PrivateTermsButton : MonoBehaviour
+{
+    [SerializeField]
+    string link;
+    public void OpenLink()
+    {
+        Application.OpenURL(link);
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class SubscriptionReward : ScriptableObject
+{
+    public abstract void GiveReward();
+}
