@@ -60,6 +60,7 @@ namespace TORDATRA.TelbetorStarterKit {
 		public void Initialize(ViewManager viewController) {
 			_viewController = viewController;
 			OnInitialize();
+			OnInitialization();
 		}
 
 		protected virtual void OnInitialize() { }

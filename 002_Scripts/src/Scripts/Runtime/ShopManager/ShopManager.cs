@@ -8,8 +8,8 @@ namespace TORDATRA.TelbetorStarterKit
     public class ShopManager : SingletonMB<ShopManager>
     {
         [SerializeField] private ShopItem[] _items;
-        private Dictionary<string, ShopItem> _itemMap;
-        private List<ShopItem> _subscriptionItems;
+        private Dictionary<string, ShopItem> _itemMap = new Dictionary<string, ShopItem>();
+        private List<ShopItem> _subscriptionItems = new List<ShopItem>();
 
         protected override void OnAwake()
         {

@@ -340,6 +340,7 @@ namespace SpinnyGun
             }
 
             _player.canFire(true);
+            _mode.StartStage();
         }
 
         /// <summary>
@@ -370,6 +371,7 @@ namespace SpinnyGun
             yield return new WaitForSeconds(0.3f);
 
             _player.canFire(true);
+            _mode.StartStage();
         }
 
         private IEnumerator AnimateAmmo()
@@ -411,7 +413,7 @@ namespace SpinnyGun
                 while (i < _player.capacity)
                 {
                     yield return new WaitForSeconds(totalDuration / numbersteps);
-                    i += _player.capacity / numbersteps;
+                    i += Mathf.Max(1, _player.capacity / numbersteps);
                     SetAmmoBar((float)i / _player.capacity);
                 }
             }

@@ -16,14 +16,14 @@ public class SGHeader : MonoBehaviour
 
     private void OnPlay()
     {
-        if (fadeInCoroutine == null)
-            fadeInCoroutine = StartCoroutine(FadeOut(0.1f, 0f));
+        if (fadeOutCoroutine == null)
+            fadeOutCoroutine = StartCoroutine(FadeOut(0.1f, 0f));
     }
 
     private void OnGameOver(bool isBestScore)
     {
-        if (fadeOutCoroutine == null)
-            fadeOutCoroutine = StartCoroutine(FadeIn(0.1f, 2f));
+        if (fadeInCoroutine == null)
+            fadeInCoroutine = StartCoroutine(FadeIn(0.1f, 2f));
     }
 
     IEnumerator FadeOut(float duration, float initalWaitTime)

@@ -17,6 +17,9 @@ namespace SpinnyGun
 
 		protected override void OnInitialize(){
 
+            _process = MainProcess.instance;
+            _mode = _process.GetMode<SpinnyGunMode>();
+            MainProcess.onModeChanged += MainProcess_onStateChanged;
         }
 
         void MainProcess_onStateChanged(Mode newState, Mode previousState)

@@ -31,8 +31,8 @@ namespace TORDATRA.TelbetorStarterKit
             public int price;
         }
 
-        private Dictionary<string, SkinPool> _skinPoolMap;
-        private Dictionary<string, int> _gachaPriceMap;
+        private Dictionary<string, SkinPool> _skinPoolMap = new Dictionary<string, SkinPool>();
+        private Dictionary<string, int> _gachaPriceMap = new Dictionary<string, int>();
 
         protected override void OnAwake()
         {
