@@ -294,7 +294,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
             _expectedHitResults = 0;
             ResolveStageEnd(StageEndResolution.WrongTarget);
         }
-        else if( hitType == Bullet.HitType.None)
+        else if( hitType == Bullet.HitType.Missed)
         {
             if(_isInFeverMode)
             {

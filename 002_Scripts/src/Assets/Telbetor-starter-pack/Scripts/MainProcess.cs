@@ -19,7 +19,7 @@ namespace TORDATRA.TelbetorStarterKit {
         public delegate void ModeChangeDelegate(Mode newMode, Mode previousMode);
 
         // Events
-        private static ModeChangeDelegate onModeChanged;
+        public static event ModeChangeDelegate onModeChanged;
 
         // Properties
         public static MainProcess instance { get { return _process; } }

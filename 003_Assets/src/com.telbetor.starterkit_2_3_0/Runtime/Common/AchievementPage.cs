@@ -247,6 +247,15 @@ public partial class AchievementsPage : Page
         }
     }
 
+    private void OnSkipItem(AchievementItem item, AchievementData data, int level)
+    {
+        AdsManager.instance.ShowRewardedVideo(success =>
+        {
+            if (success)
+                ProgressionManager.instance.SkipAchievement(data, level, OnFocused);
+        });
+    }
+
     private int SortAchievementByProgression(SortAchievementStruct a, SortAchievementStruct b)
     {
         if (a.progression < b.progression)

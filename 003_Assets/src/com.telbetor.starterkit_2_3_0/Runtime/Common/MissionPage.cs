@@ -118,6 +118,15 @@ public partial class MissionPage : Page
         _bonusMission.Set(missionDone, _missionItems.Length, bonusClaimed, bonusReward);
     }
 
+    private void OnSkipItem(int index)
+    {
+        AdsManager.instance.ShowRewardedVideo(success =>
+        {
+            if (success)
+                ProgressionManager.instance.SkipMission((MissionData)ProgressionManager.instance.GetCachedDailyMissions()[index], Refresh);
+        });
+    }
+
     private void OnClaimButton()
     {
         if (ProgressionManager.instance.HasClaimableMissions() == false)

@@ -151,6 +151,12 @@ namespace TORDATRA.TelbetorStarterKit
 			return _timeLeftBeforeNextInterstitial <= 0;
 		}
 
+		public void ShowInterstitialIfPossible()
+		{
+			if (!IsAdsDisabled() && CanDisplayIntertitial())
+				HZInterstitialAd.Show();
+		}
+
 		void InterstitialCallbacks(string state, string tag)
 		{
 
@@ -202,7 +208,13 @@ namespace TORDATRA.TelbetorStarterKit
 			_rewardedVideoCallback = callback;
 
  			SingletonMB<SoundManager>.instance.SetGlobalVolume(0f);
+			HZIncentivizedAd.Show();
 			return true;
+		}
+
+		public bool ShowCurrencyRewardedVideo(Action<bool> callback)
+		{
+			return ShowRewardedVideo(success => { CurrencyRewardedVideoCallback(success); if (callback != null) callback(success); });
 		}
 
 		void RewardedVideoCallbacks(string adState, string adTag)
@@ -255,6 +267,12 @@ namespace TORDATRA.TelbetorStarterKit
 		#endregion
 
 		#region Banner
+
+		public void ShowBanner()
+		{
+			if (!IsAdsDisabled())
+				HZBannerAd.ShowWithOptions(_showOptions);
+		}
 
 		public void HideBanner() 
 		{

@@ -116,6 +116,33 @@ namespace TORDATRA.TelbetorStarterKit
 		{
 			_skip = true;
 		}
+
+		System.Collections.IEnumerator SaveMeCoroutine(Action onSavedCallback, Action gameOverCallback)
+		{
+			_hasRequestedVideo = false;
+			while (remainingSaveMeTime > 0f && !_hasRequestedVideo && !_skip)
+			{
+				yield return null;
+				remainingSaveMeTime -= Time.unscaledDeltaTime;
+			}
+
+			if (_hasRequestedVideo && AdsManager.instance.ShowRewardedVideo(success =>
+			{
+				_isDisplayingSaveMe = false;
+				if (!success)
+				{
+					gameOverCallback();
+					return;
+				}
+				if (onSaveMeUsed != null)
+					onSaveMeUsed();
+				onSavedCallback();
+			}))
+				yield break;
+
+			_isDisplayingSaveMe = false;
+			gameOverCallback();
+		}
 		// ***** SAVE ME ***** //
 
 		public static int GetNumberOfGameOvers()

@@ -27,10 +27,10 @@ public class SGLevelPopup : Popup
 	protected override void OnShow()
 	{
 		SetUIElementsActive(
-			mainBtnActive:true,
-			rewardBtnActive:false,
-			closeBtnActive:!_temporaryDisplay,
-			lockerActive:false);
+			true,
+			false,
+			true,
+			!_temporaryDisplay);
         
 		Canvas.ForceUpdateCanvases();
 

@@ -22,10 +22,10 @@ public class SGPausePopup : Popup
         _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.LKEY_OK);
         
         SetUIElementsActive(
-            mainBtnActive:true,
-            rewardBtnActive:false,
-            closeBtnActive:true,
-            lockerActive:false);
+            true,
+            false,
+            true,
+            true);
         
         _pauseBtns.SetActive(true);
         _credits.SetActive(false);

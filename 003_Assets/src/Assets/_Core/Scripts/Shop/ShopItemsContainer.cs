@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MonetizationManager = TORDATRA.TelbetorStarterKit.InApp.MonetizationManager;
+using MonetizationManager = TORDATRA.TelbetorStarterKit.InApp.IapManager;
 using IapType = TORDATRA.TelbetorStarterKit.InApp.IapType;
 
 public class ShopItemsContainer : MonoBehaviour

@@ -245,7 +245,7 @@ public class SGBossView : View
 
 		yield return new WaitForSeconds(1.1f);
         int bossReward = BossManager.instance.GetXpReward(_lastBossRarity);
-		bool levelup = ProgressionManager.instance.AddXp(bossReward);//AddXp changes the value _xpBar GetXP function returns.
+		ProgressionManager.instance.AddXp(bossReward);//AddXp changes the value _xpBar GetXP function returns.
         StartCoroutine(_xpBar.XpIncrementedCoroutine(_xpAnimationDuration, ProgressionManager.instance.GetXP()));
         _xpAnimation.SpawnAndMove(bossReward, bossDefeat.transform.position, false);
         SoundManager.instance.PlaySfx("BossVictorySound");

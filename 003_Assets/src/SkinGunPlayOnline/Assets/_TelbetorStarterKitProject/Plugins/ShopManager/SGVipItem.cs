@@ -63,7 +63,7 @@ public class SGVipItem : SkinItem
 
     public override ShopItemType GetItemType()
     {
-        return ShopItemType.SUBSCRIPTION;
+        return ShopItemType.Subscription;
     }
 
     public void EnableSubscription()

@@ -1,0 +1,8 @@
+namespace TORDATRA.TelbetorStarterKit {
+    public enum GlobalMissionRewardType {
+        Additive,
+        Fixed,
+        Loop,
+        Random
+    }
+}

@@ -1,0 +1,7 @@
+namespace TORDATRA.TelbetorStarterKit
+{
+    public interface IRarityClassifiable
+    {
+        SkinRarity GetRarity();
+    }
+}

@@ -1,0 +1,11 @@
+namespace TORDATRA.TelbetorStarterKit
+{
+    public enum SkinRarity
+    {
+        Common,
+        Rare,
+        Epic,
+        Legendary,
+        Black
+    }
+}

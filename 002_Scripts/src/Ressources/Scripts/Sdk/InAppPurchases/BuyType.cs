@@ -1,0 +1,8 @@
+namespace TORDATRA.TelbetorStarterKit.InApp
+{
+    public enum BuyType
+    {
+        Iap,
+        Video
+    }
+}

@@ -1,0 +1,8 @@
+namespace TORDATRA.TelbetorStarterKit.InApp
+{
+    public enum IapType
+    {
+        Currency,
+        Skin
+    }
+}

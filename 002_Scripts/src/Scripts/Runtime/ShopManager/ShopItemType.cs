@@ -1,0 +1,11 @@
+namespace TORDATRA.TelbetorStarterKit
+{
+	public enum ShopItemType
+	{
+		Consumable,
+		NonConsumable,
+		Subscription,
+		Ad,
+		Currency
+	}
+}

@@ -1,0 +1,10 @@
+namespace TORDATRA.TelbetorStarterKit
+{
+	public enum IapPopupType
+	{
+		Purchase,
+		Restore,
+		Error,
+		RestoreFailed
+	}
+}

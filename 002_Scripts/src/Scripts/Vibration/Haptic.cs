@@ -1,0 +1,19 @@
+namespace TORDATRA.TelbetorStarterKit
+{
+	/// <summary>
+	/// Kinds of haptic feedback played by Vibration.Haptic.
+	/// </summary>
+	public static class Haptic
+	{
+		public enum FeedbackMode
+		{
+			Selection,
+			Success,
+			Warning,
+			Failure,
+			LightImpact,
+			MediumImpact,
+			HeavyImpact
+		}
+	}
+}

@@ -1,0 +1,4 @@
+// Same block as MissionBlockView, used by AchievementView
+public class AchievementBlockView : MissionBlockView
+{
+}

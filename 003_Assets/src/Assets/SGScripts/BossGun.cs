@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class BossGun
+{
+	public int bossCountToKill;
+	public SGSkinData gun;
+}

@@ -1,0 +1,10 @@
+using System;
+using TORDATRA.TelbetorStarterKit;
+
+[Serializable]
+public struct BossRarityProperties
+{
+	public SkinRarity rarity;
+	public int difficultyLevel;
+	public int xpReward;
+}

@@ -1,0 +1,35 @@
+// The start: Unity's part of running SpinnyGun from a terminal. It builds the first scene (Scene.cs), runs frames at
+// 60 per second of game time and turns the commands read on standard input into touches, clicks and waits.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandIn;
+
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		if (args.Length > 0) Host.PrefsPath = args[0];
+		Scene.Build();
+		Host.Run(0.5f);
+
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) continue;
+			switch (words[0])
+			{
+				case "play": Scene.Click("Play"); break;
+				case "tap": Host.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f)); Host.Frame(); break;
+				case "click": if (words.Length < 2 || !Scene.Click(words[1])) Console.WriteLine("no active button " + (words.Length > 1 ? words[1] : "")); break;
+				case "wait": Host.Run(words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s) ? s : 1f); break;
+				case "screen": foreach (string text in Scene.Texts()) Console.WriteLine(text); break;
+				case "quit": Host.Quit(); return;
+				default: Console.WriteLine("commands: play, tap, click NAME, wait SECONDS, screen, quit"); break;
+			}
+		}
+		Host.Quit();
+	}
+}

@@ -1,0 +1,41 @@
+// Stand-in for the maker's native promo/GDPR plugin (TelbetorPromo, GAPS.md A10): no promo network here; it answers by UnitySendMessage to the "TelbetorPromo" GameObject as the plugin does
+using UnityStandIn;
+
+namespace TORDATRA.TelbetorStarterKit
+{
+	public static class TelbetorPromo
+	{
+		const string RECEIVER = "TelbetorPromo";
+
+		// Settable by tests: the player's country falls under GDPR.
+		public static bool countryGdpr;
+		public static bool isGdprWindowOpen { get; private set; }
+		static bool? _gdprOptin;
+
+		public static void RequestTelbetorPromo()
+		{
+			Host.SendMessage(RECEIVER, "interstitielDidFailToLoad", string.Empty); // no promo to load
+		}
+
+		public static bool IsTelbetorCountryGdpr() { return countryGdpr; }
+
+		// Outside GDPR countries consent is implied; inside, only the window's answer gives it.
+		public static bool IsTelbetorGdprOptin() { return !countryGdpr || _gdprOptin == true; }
+
+		public static void FetchTelbetorSquare() { } // no promo square to load: squareIsReady never comes
+		public static void ShowTelbetorSquare(float x, float y) { }
+		public static void RemoveTelbetorSquare() { }
+
+		public static void OpenTelbetorGdprWindow() { isGdprWindowOpen = true; }
+
+		// The player's answer in the GDPR window (a test or the example plays the player).
+		public static void AnswerGdprWindow(bool optin)
+		{
+			if (!isGdprWindowOpen)
+				return;
+			isGdprWindowOpen = false;
+			_gdprOptin = optin;
+			Host.SendMessage(RECEIVER, "isGdpr", optin ? "true" : "false");
+		}
+	}
+}
