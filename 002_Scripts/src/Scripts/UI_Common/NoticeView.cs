@@ -42,7 +42,7 @@ public sealed class NoticeView : View {
 		bool processed = ProcessNotice();
 
 		if (!processed) {
-			for (int i = 0; i < _activeNotices.Count; i++) {
+			for (int i = _activeNotices.Count - 1; i >= 0; i--) {
 				_activeNotices[i].ForceHide();
 			}
 		}

@@ -135,7 +135,7 @@ public class FooterButtonManager : MonoBehaviour
 		}
 
 
-		if (index > 0 && index < childrensListAnimator.Count && childrensListAnimator[index].isActiveAndEnabled)
+		if (index >= 0 && index < childrensListAnimator.Count && childrensListAnimator[index].isActiveAndEnabled)
 		{
 			childrensListAnimator[index].ResetTrigger(_triggerEnter);
 			childrensListAnimator[index].ResetTrigger(_triggerQuit);

@@ -51,6 +51,7 @@ namespace TORDATRA.TelbetorStarterKit
 	        _isShowingSquare = true;
 	        
 	        Vector2 where = _uiCamera != null ? _uiCamera.WorldToScreenPoint(transform.position) : transform.position;
+	        SingletonMB<TelbetorSdkManager>.instance.ShowSquare(where);
         }
 
         public void Hide()
@@ -61,6 +62,7 @@ namespace TORDATRA.TelbetorStarterKit
 		        var statsManager = SingletonMB<TelbetorSdkManager>.instance;
 				if (statsManager != null)
 				{
+					statsManager.HideSquare();
 				}
 	        }
         }

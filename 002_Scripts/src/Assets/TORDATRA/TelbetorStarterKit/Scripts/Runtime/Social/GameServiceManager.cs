@@ -43,6 +43,9 @@ namespace TORDATRA.TelbetorStarterKit
                     _leaderboardIds.Add(leaderboard.name, String.Format("{0}.{1}", Application.identifier, leaderboard.gameCenterId));
                 }
             }
+
+            if (_signInOnAwake)
+                SignInToGameAccount();
         }
 
         private void SignInToGameAccount()
