@@ -8,29 +8,40 @@ public class PlayTests
 {
 	static SpinnyGunMode Mode => MainProcess.instance.GetMode<SpinnyGunMode>();
 
-	// Waits until the gun points at an enemy target, then touches the screen: a shot that should hit.
-	static void ShootAtEnemy()
+	// Waits until the spinning gun points at an enemy target (or, to miss, away from every target), then touches the screen.
+	static void ShootAtEnemy() => TouchWhen(t => t != null && !t.isAlly && Angle(t) < 4f, true);
+	static void Miss() => TouchWhen(t => t == null || Angle(t) > 30f, false);
+
+	static Transform Gun => GameObject.FindGameObjectWithTag("Player").transform;
+	static float Angle(Target t) => Vector2.Angle(Gun.up, t.transform.position - Gun.position);
+
+	static void TouchWhen(System.Func<Target, bool> aim, bool any)
 	{
-		Transform gun = GameObject.FindGameObjectWithTag("Player").transform;
-		for (int frame = 0; frame < 600; frame++)
+		Vector3 before = Gun.up;
+		for (int frame = 0; frame < 900; frame++, before = Gun.up)
 		{
-			if (Mode.spawnedTargets.Any(t => t != null && !t.isAlly && Vector2.Angle(gun.up, t.transform.position - gun.position) < 4f))
+			Host.Frame();
+			if (Gun.up != before && (any ? Mode.spawnedTargets.Any(aim) : Mode.spawnedTargets.All(aim)))
 			{
 				Host.Touch(Vector2.zero);
 				Host.Run(0.5f);
 				return;
 			}
-			Host.Frame();
 		}
-		Assert.Fail("the gun never pointed at an enemy");
+		Assert.Fail("the gun never took aim");
+	}
+
+	static void Play()
+	{
+		Assert.True(Scene.Click("Play"));
+		Host.Run(2f);
 	}
 
 	[Fact]
 	public void A_run_lays_out_stages_scores_hits_and_saves_the_best()
 	{
 		Game.Start();
-		Assert.True(Scene.Click("Play"));
-		Host.Run(2f);
+		Play();
 		Assert.Equal(1, Mode.currentStage);
 		Assert.NotEmpty(Mode.spawnedTargets);
 
@@ -40,6 +51,52 @@ public class PlayTests
 
 		while (Mode.currentStage == 1) ShootAtEnemy();
 		Assert.Equal(2, Mode.currentStage);
+
+		Miss();
+		Assert.Equal(0, Mode.streakCount);
+		while (Mode.isPlaying) Miss();
+		int score = StatsManager.instance.currentScore;
+		Assert.True(Object.FindObjectOfType<SpinnyGun.SGGameOverView>().isOpen);
+		Assert.Equal(1, GameOverManager.GetNumberOfGameOvers());
+		Assert.Empty(Host.Errors);
+
+		Game.Start(keepSave: true);
+		Assert.Contains($"Best: {score}", Scene.Texts());
+		Assert.Contains("Stage 3", Scene.Texts());
+	}
+
+	[Fact]
+	public void From_stage_four_a_game_over_offers_a_save_me_that_goes_on()
+	{
+		Game.Start();
+		Play();
+		while (Mode.isPlaying) Miss();
+		Assert.True(Scene.Click("replayBtn"));
+		Host.Run(2f);
+		while (Mode.currentStage < 4) ShootAtEnemy();
+		Host.Run(2f);
+		while (!GameOverManager.instance.isDisplayingSaveMe && Mode.isPlaying) Miss();
+		Assert.True(GameOverManager.instance.isDisplayingSaveMe);
+		GameOverManager.instance.UseSaveMe();
+		Host.Run(1f);
+		Assert.True(Mode.isPlaying);
+		Assert.Equal(4, Mode.currentStage);
+
+		while (Mode.currentStage < 5) ShootAtEnemy();
+		Assert.Contains(Mode.spawnedTargets, t => t.isBoss);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void Hitting_an_ally_ends_the_run()
+	{
+		Game.Start();
+		Play();
+		while (Mode.currentStage < 3) ShootAtEnemy();
+		TouchWhen(t => t != null && t.isAlly && Angle(t) < 4f, true);
+		Host.Run(1f);
+		Assert.False(Mode.isPlaying);
+		Assert.Equal(3, Mode.bestStage);
 		Assert.Empty(Host.Errors);
 	}
 }

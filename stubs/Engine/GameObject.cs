@@ -120,7 +120,7 @@ namespace UnityEngine
 		// This object and its descendants, depth first (inactive ones only when asked).
 		internal IEnumerable<GameObject> Tree(bool includeInactive)
 		{
-			if (!Alive(this) || (!includeInactive && !activeInHierarchy)) yield break;
+			if (!Alive(this) || (!includeInactive && !activeSelf)) yield break; // relative to the searched object, so a prefab kept under an inactive holder answers as Unity's prefab assets do
 			yield return this;
 			foreach (Transform child in transform._children.ToArray())
 				foreach (GameObject g in child.gameObject.Tree(includeInactive)) yield return g;

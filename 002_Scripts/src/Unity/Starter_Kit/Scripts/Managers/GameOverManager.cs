@@ -75,6 +75,7 @@ namespace TORDATRA.TelbetorStarterKit
 				lastAd = GameOverAd.Interstitial;
 
 			_totalDeathCount++;
+			AddGameOver(GetNumberOfGameOvers());
 			_skip = false;
 
 			return lastAd;
