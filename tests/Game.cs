@@ -23,6 +23,8 @@ public static class Game
 					f.SetValue(null, null);
 		HeyzapAds.isStarted = HeyzapAds.noFill = false;
 		HZInterstitialAd.shownCount = HZIncentivizedAd.shownCount = HZBannerAd.shownCount = 0;
+		foreach (Type ad in new[] { typeof(HZInterstitialAd), typeof(HZIncentivizedAd) })
+			ad.GetField("_available", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		Sdkbox.IAP.AnswerPaidForTests(false);
 		Social.reportedScores.Clear();
 		AndroidJavaObject.calls.Clear();

@@ -114,7 +114,7 @@ namespace UnityEngine
 				p.Ignored = false;
 				props.RemoveAll(x => x.PropertyName == f.Name);
 				props.Add(p);
-				foreach (FormerlySerializedAsAttribute old in f.GetCustomAttributes<FormerlySerializedAsAttribute>())
+				foreach (FormerlySerializedAsAttribute old in f.GetCustomAttributes<FormerlySerializedAsAttribute>().Where(a => a.oldName != f.Name))
 				{
 					JsonProperty o = CreateProperty(f, memberSerialization);
 					o.PropertyName = old.oldName;

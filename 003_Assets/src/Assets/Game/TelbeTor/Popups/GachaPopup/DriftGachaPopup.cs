@@ -40,8 +40,8 @@ public class DriftGachaPopup : GachaPopup
         {
             float delay = Mathf.Lerp(0.005f, 0.4f, i / (float)ticks);
             skinIterator.MoveNext();
-            DriftSkinData skinData = skinIterator.Current as DriftSkinData;
-            _image.sprite = skinData.Sprite;
+            SGSkinData skinData = skinIterator.Current as SGSkinData;
+            _image.sprite = skinData.sprite;
 
             soundMgr.PlaySfx("tick_gacha", true);
 

@@ -10,6 +10,7 @@ public class SGVipItem : SkinItem
 
     public int currencyPerDay;
     public SkinData skin2;
+    [SerializeField] private SubscriptionReward _subscriptionReward;
 
     public override void Restore()
     {
@@ -81,6 +82,12 @@ public class SGVipItem : SkinItem
         }
 
         CheckSubscriptionReward();
+
+        if (shouldReceiveSubscriptionReward)
+        {
+            _subscriptionReward.GiveReward();
+            HasReceiveDailySubscriptionReward();
+        }
     }
 
     private PageView _pageView;
