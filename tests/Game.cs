@@ -21,7 +21,7 @@ public static class Game
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!f.IsLiteral && !f.IsInitOnly && (typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)))
 					f.SetValue(null, null);
-		HeyzapAds.isStarted = HeyzapAds.noFill = false;
+		HeyzapAds.isStarted = HeyzapAds.noFill = HZBannerAd.isShowing = false;
 		HZInterstitialAd.shownCount = HZIncentivizedAd.shownCount = HZBannerAd.shownCount = 0;
 		foreach (Type ad in new[] { typeof(HZInterstitialAd), typeof(HZIncentivizedAd) })
 			ad.GetField("_available", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);

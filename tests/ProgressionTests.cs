@@ -15,14 +15,9 @@ public class ProgressionTests
 	// The page as the menu's PageView joins it: its prefab's claim button canvas and tab labels, then Initialize and Focus.
 	static T Page<T>() where T : Page
 	{
-		T page = Game.Find<T>();
-		if (page is SGMissionPage) Host.Get<Button>(page, "_claimButton").gameObject.AddComponent<CanvasGroup>();
-		if (page is AchievementsPage)
-			foreach (string tab in new[] { "_inProgressButton", "_completedButton" })
-				new GameObject("Label", typeof(RectTransform), typeof(Text)).transform.SetParent(Host.Get<Button>(page, tab).transform, false);
-		page.Initialize(Game.Find<PageView>(), 0);
-		page.Focus();
-		return page;
+		Game.Find<PageView>().Focus(typeof(T).Name);
+		Host.Run(0.5f);
+		return Game.Find<T>();
 	}
 
 	static void Press(Component owner, string button) { Host.Get<Button>(owner, button).onClick.Invoke(); Host.Frame(); }
@@ -39,7 +34,8 @@ public class ProgressionTests
 		Assert.True(Scene.Click("Play"));
 		Host.Run(2f);
 		Assert.Equal(1, PM.GetMissionProgression(PM.GetMission("PlayGames")));
-		page.Focus();
+		MainProcess.instance.GetMode<SpinnyGunMode>().Clear();
+		page = Page<SGMissionPage>();
 		Assert.Equal("1/3", Host.Get<Text>(Host.Get<MissionFillBar>(items[1], "_fillBar"), "_text").text);
 
 		foreach (MissionItem item in items) item.skipButton().onClick.Invoke();
@@ -84,7 +80,8 @@ public class ProgressionTests
 		Host.Run(2.1f);
 		Assert.Empty(Host.Get<List<Notice>>(Game.Find<NoticeView>(), "_activeNotices"));
 
-		page.Focus();
+		MainProcess.instance.GetMode<SpinnyGunMode>().Clear();
+		page = Page<SGAchievementsPage>();
 		Assert.True(Host.Get<CanvasGroup>(page, "_claimButtonCanvas").interactable);
 		int coins = Coins;
 		ProgressionReward paid = default;

@@ -67,7 +67,6 @@ public class ServicesTests
 
 		Ads.DisableAds(true);
 		Game.Start(keepSave: true);
-		HZBannerAd.isShowing = false;
 		Ads.ShowBanner();
 		Ads.ShowInterstitialIfPossible();
 		Assert.True(Ads.IsAdsDisabled());
@@ -96,6 +95,7 @@ public class ServicesTests
 		{
 			Host.SystemLanguage = SystemLanguage.French;
 			Game.Start();
+			Assert.Contains("Touche pour jouer", Scene.Texts());
 			Assert.True(Scene.Click("Settings"));
 			Assert.Contains("Paramètres", Scene.Texts());
 			Assert.Contains("Activé", Scene.Texts());
@@ -105,6 +105,7 @@ public class ServicesTests
 			Assert.Equal("en", LocalizationManager.instance.language);
 			Assert.True(Scene.Click("Settings"));
 			Assert.Contains("Settings", Scene.Texts());
+			Assert.Contains("Tap to play", Scene.Texts());
 			Assert.Null(LocalizationManager.instance.GetLocalizedString(LocalizationKey.None));
 		}
 		finally { Host.SystemLanguage = SystemLanguage.English; }
