@@ -270,6 +270,7 @@ public class EconomyTests
 		Assert.Contains("Revolver", Scene.Texts());
 		Assert.False(Host.Get<GameObject>(page, "_gunDescription").activeSelf);
 		Assert.Equal("Pistol", SkinManager.instance.GetSelectedSkin("Gun").id);
+		Assert.Equal(Color.black, GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<SpriteRenderer>().Single().color);
 
 		SkinManager.instance.UnlockSkin(Item("Shotgun").data, true);
 		Host.Get<UnityEngine.UI.Button>(Item("Shotgun"), "_button").onClick.Invoke();
@@ -278,6 +279,7 @@ public class EconomyTests
 		Assert.Contains("Ammo: 4", Scene.Texts());
 		Assert.Equal("Shotgun", SkinManager.instance.GetSelectedSkin("Gun").id);
 		Assert.Equal("ShotgunGun", GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<GunData>().Single().name);
+		Assert.Equal(Color.white, GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<SpriteRenderer>().Single().color);
 
 		try
 		{
