@@ -23,11 +23,10 @@ public static class Program
 			{
 				case "play": Scene.Click("Play"); break;
 				case "tap": Host.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f)); Host.Frame(); break;
-				case "click": if (words.Length < 2 || !Scene.Click(words[1])) Console.WriteLine("no active button " + (words.Length > 1 ? words[1] : "")); break;
+				case "click": if (words.Length > 1) Scene.Click(words[1]); break;
 				case "wait": Host.Run(words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s) ? s : 1f); break;
 				case "screen": foreach (string text in Scene.Texts()) Console.WriteLine(text); break;
 				case "quit": Host.Quit(); return;
-				default: Console.WriteLine("commands: play, tap, click NAME, wait SECONDS, screen, quit"); break;
 			}
 		}
 		Host.Quit();

@@ -99,4 +99,37 @@ public class PlayTests
 		Assert.Equal(3, Mode.bestStage);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void A_coin_the_player_touches_pays_and_its_pooled_particles_go_back_to_the_pool()
+	{
+		Game.Start();
+		var particles = new GameObject("CoinParticles", typeof(ParticleSystem), typeof(PoolableParticles));
+		particles.SetActive(false);
+		Host.Set(particles.GetComponent<PoolableParticles>(), "_poolName", "CollectibleParticles");
+		var main = particles.GetComponent<ParticleSystem>().main;
+		main.duration = 1f;
+		var coin = new GameObject("Coin", typeof(CircleCollider2D), typeof(SpriteRenderer));
+		coin.SetActive(false);
+		coin.GetComponent<CircleCollider2D>().isTrigger = true;
+		coin.transform.position = new Vector3(20f, 0f, 0f);
+		var collectible = coin.AddComponent<TORDATRA.TelbetorStarterKit.Gameplay.CollectibleCurrency2D>();
+		Host.Set(collectible, "_amount", 5);
+		Host.Set(collectible, "_particlesPrefab", particles.GetComponent<ParticleSystem>());
+		Host.Set(collectible, "_spriteRenderer", coin.GetComponent<SpriteRenderer>());
+		coin.SetActive(true);
+		var ball = new GameObject("Ball", typeof(Rigidbody2D), typeof(CircleCollider2D)) { tag = "Player" };
+		ball.transform.position = new Vector3(20f, -3f, 0f);
+		ball.GetComponent<Rigidbody2D>().gravityScale = 0f;
+		ball.GetComponent<Rigidbody2D>().velocity = new Vector2(0f, 6f);
+		int currency = StatsManager.instance.currency;
+
+		Host.Run(0.6f);
+		Assert.Equal(currency + 5, StatsManager.instance.currency);
+		var played = Object.FindObjectsOfType<PoolableParticles>().Single();
+		Assert.Equal(coin.transform.position, played.transform.position);
+		Host.Run(1f);
+		Assert.False(played.gameObject.activeSelf);
+		Assert.Empty(Host.Errors);
+	}
 }
