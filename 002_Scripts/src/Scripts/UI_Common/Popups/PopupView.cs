@@ -64,29 +64,27 @@ namespace TORDATRA.TelbetorStarterKit {
 
 		/// <summary>Called by the main button of the popups.</summary>
 		public void OnMainButtonPressed() {
-			Popup popup = _currentPopup;
-			if (popup == null) {
-				return;
-			}
-			if (onButtonPressed != null) {
-				onButtonPressed(true);
-			}
-			popup.OnMainButtonPressed();
-			if (_currentPopup == popup) {
-				ClosePopup();
-			}
+			OnButtonPressed(true);
 		}
 
 		/// <summary>Called by the additional button of the popups.</summary>
 		public void OnAdditionalButtonPressed() {
+			OnButtonPressed(false);
+		}
+
+		private void OnButtonPressed(bool isMainButton) {
 			Popup popup = _currentPopup;
 			if (popup == null) {
 				return;
 			}
 			if (onButtonPressed != null) {
-				onButtonPressed(false);
+				onButtonPressed(isMainButton);
 			}
-			popup.OnAdditionalButtonPressed();
+			if (isMainButton) {
+				popup.OnMainButtonPressed();
+			} else {
+				popup.OnAdditionalButtonPressed();
+			}
 			if (_currentPopup == popup) {
 				ClosePopup();
 			}
