@@ -25,10 +25,20 @@ public static class Program
 				case "tap": Host.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f)); Host.Frame(); break;
 				case "click": if (words.Length > 1) Scene.Click(words[1]); break;
 				case "wait": Host.Run(words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s) ? s : 1f); break;
-				case "screen": foreach (string text in Scene.Texts()) Console.WriteLine(text); break;
-				case "quit": Host.Quit(); return;
+				case "screen": foreach (string text in Scene.Texts().Concat(Scene.Buttons().Select(b => "[" + b + "]")).Append(Scene.Field())) Console.WriteLine(text); break;
+				case "back": Host.PressKey(KeyCode.Escape); Host.Frame(); break;
+				case "pause": Host.Pause(true); Host.Frame(); break;
+				case "resume": Host.Pause(false); Host.Frame(); break;
+				case "quit": Quit(); return;
 			}
 		}
+		Quit();
+	}
+
+	// A phone pauses an app before it ends it.
+	static void Quit()
+	{
+		Host.Pause(true);
 		Host.Quit();
 	}
 }

@@ -262,7 +262,7 @@ public class EconomyTests
 		var page = UnityEngine.Object.FindObjectOfType<SGInventoryPage>();
 		SkinItemView Item(string id) => page.GetComponentsInChildren<SkinItemView>().First(i => i.data != null && i.data.id == id);
 		Assert.Equal(RarityManager.instance.GetRarityColor(SkinRarity.Epic), page.GetComponentsInChildren<LocalizedText>().First(t => t.name == "EpicSection").color);
-		Assert.Contains(ShopManager.instance.GetItem("premium_gun").GetDefaultPrice(), Scene.Texts()); // the store answers after the page is built
+		Assert.Contains("$1.99", Scene.Texts()); // the store's price, though it answers after the page is built
 		Assert.False(Host.Get<GameObject>(Item("Pistol"), "_lock").activeSelf);
 		Assert.True(Host.Get<GameObject>(Item("Revolver"), "_lock").activeSelf);
 
@@ -271,6 +271,10 @@ public class EconomyTests
 		Assert.False(Host.Get<GameObject>(page, "_gunDescription").activeSelf);
 		Assert.Equal("Pistol", SkinManager.instance.GetSelectedSkin("Gun").id);
 		Assert.Equal(Color.black, GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<SpriteRenderer>().Single().color);
+		Assert.True(Scene.Click("Play"));
+		Host.Run(2f);
+		Assert.Equal(6, Game.Find<Gun>().capacity); // the run plays the selected Pistol, not the previewed gun
+		MainProcess.instance.GetMode<SpinnyGunMode>().Clear();
 
 		SkinManager.instance.UnlockSkin(Item("Shotgun").data, true);
 		Host.Get<UnityEngine.UI.Button>(Item("Shotgun"), "_button").onClick.Invoke();

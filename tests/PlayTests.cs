@@ -77,7 +77,7 @@ public class PlayTests
 		Host.Run(2f);
 		while (!GameOverManager.instance.isDisplayingSaveMe && Mode.isPlaying) Miss();
 		Assert.True(GameOverManager.instance.isDisplayingSaveMe);
-		GameOverManager.instance.UseSaveMe();
+		Assert.True(Scene.Click("SaveButton"));
 		Host.Run(1f);
 		Assert.True(Mode.isPlaying);
 		Assert.Equal(4, Mode.currentStage);

@@ -65,6 +65,7 @@ public class ProgressionTests
 	{
 		Game.Start();
 		var page = Page<SGAchievementsPage>();
+		Assert.Contains("Defeat 1 boss", Scene.Texts());
 		Assert.True(Scene.Click("Play"));
 		Host.Run(2f);
 		Assert.Equal(1, PM.GetAchievementProgression(PM.GetAchievement("PlayGames")));
@@ -107,7 +108,7 @@ public class ProgressionTests
 	{
 		Game.Start();
 		var badges = LevelBadgeManager.instance.GetLevelBadges();
-		for (int i = 0; i < badges.Length; i++) badges[i].badge = new Sprite { name = "Badge" + badges[i].levelToUnlock };
+		Assert.All(badges, b => Assert.NotNull(b.badge)); // the placeholder art of the data
 		var popup = PopupView.GetPopup<SGLevelPopup>();
 		var bar = Host.Get<PlayerXPBar>(Game.Find<SGXpView>(), "_xpBar");
 		Assert.Equal("1", Host.Get<Text>(bar, "_level").text);

@@ -32,6 +32,7 @@ namespace UnityEngine
 		{
 			string text = call + "(" + string.Join(",", (args ?? new object[0]).Select(Format)) + ")";
 			calls.Add(text);
+			Debug.Log("[Android stand-in] " + text);
 			return text;
 		}
 

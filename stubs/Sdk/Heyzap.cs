@@ -37,7 +37,9 @@ namespace Heyzap
 
 		internal static bool Show(ref bool available, ref int shownCount, AdDisplayListener listener, bool incentivized)
 		{
-			if (!available || noFill)
+			bool shown = available && !noFill;
+			Debug.Log("[Heyzap stand-in] " + (incentivized ? "rewarded video" : "interstitial") + (shown ? " shown" : " asked for, none to show"));
+			if (!shown)
 			{
 				available = false;
 				if (listener != null)
@@ -105,6 +107,7 @@ namespace Heyzap
 		{
 			if (!HeyzapAds.isStarted || HeyzapAds.noFill || isShowing)
 				return;
+			Debug.Log("[Heyzap stand-in] banner shown");
 			isShowing = true;
 			shownCount++;
 		}

@@ -27,6 +27,7 @@ namespace UnityEngine
 			public void Authenticate(Action<bool> callback)
 			{
 				authenticated = true;
+				Debug.Log("[Social stand-in] signed in as " + userName);
 				if (callback != null)
 					callback(true);
 			}
@@ -42,6 +43,7 @@ namespace UnityEngine
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
 			bool ok = _localUser.authenticated;
+			Debug.Log("[Social stand-in] score " + score + (ok ? " reported to leaderboard " : " not reported (not signed in) to leaderboard ") + board);
 			if (ok)
 			{
 				if (!reportedScores.ContainsKey(board))

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace TORDATRA.TelbetorStarterKit {
 	/// <summary>
@@ -17,6 +18,7 @@ namespace TORDATRA.TelbetorStarterKit {
 		private Popup[] _popups;
 		private Popup _currentPopup;
 		private readonly Queue<Popup> _queuedPopups = new Queue<Popup>();
+		private int _shownFrame = -1;
 
 		protected override void OnInitialize() {
 			_instance = this;
@@ -107,6 +109,10 @@ namespace TORDATRA.TelbetorStarterKit {
 		}
 
 		public override void OnBackButton() {
+			// The key press that showed the popup is not for it.
+			if (_shownFrame == Time.frameCount) {
+				return;
+			}
 			StartCoroutine(BackButtonNextFrame());
 		}
 
@@ -132,12 +138,15 @@ namespace TORDATRA.TelbetorStarterKit {
 
 		private void Show(Popup popup) {
 			if (popup == _currentPopup) {
+				// Shown anew, with its new content.
+				popup.Show();
 				return;
 			}
 			if (_currentPopup != null) {
 				Hide(_currentPopup);
 			}
 			_currentPopup = popup;
+			_shownFrame = Time.frameCount;
 			Open();
 			popup.gameObject.SetActive(true);
 			popup.Show();

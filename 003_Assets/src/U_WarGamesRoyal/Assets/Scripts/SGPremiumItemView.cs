@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TORDATRA.TelbetorStarterKit;
+using TORDATRA.TelbetorStarterKit.InApp;
 
 // Inventory card of a gun sold in the shop (premium or VIP)
 public class SGPremiumItemView : SkinItemView
@@ -29,6 +30,13 @@ public class SGPremiumItemView : SkinItemView
         _gunImage.sprite = ((SGSkinData)skin).sprite;
         _priceText.text = item.GetPriceString();
         _buyButton.onClick.AddListener(OnBuy);
+        IapManager.instance.onProductsLoaded += OnProductsLoaded;
+    }
+
+    // The store's price, once it answers
+    private void OnProductsLoaded()
+    {
+        _priceText.text = _item.GetPriceString();
     }
 
     // A locked gun is tried in the test popup

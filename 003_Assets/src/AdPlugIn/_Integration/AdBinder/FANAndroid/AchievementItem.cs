@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TORDATRA.TelbetorStarterKit;
+using System;
 
 public class AchievementItem : MonoBehaviour
 {
@@ -25,6 +26,10 @@ public class AchievementItem : MonoBehaviour
 
     public void Set(LocalizationKey description, int progress, int objective, bool claimed, int rewardAmount, int xpAmount, bool skipped)
     {
+        if (objective == 1)
+        {
+            description = (LocalizationKey)Enum.Parse(typeof(LocalizationKey), description + "Singular");
+        }
         _description.text = string.Format(LocalizationManager.instance.GetLocalizedString(description), objective);
         _rewardText.text = rewardAmount.ToString();
         _xpText.text = xpAmount.ToString();

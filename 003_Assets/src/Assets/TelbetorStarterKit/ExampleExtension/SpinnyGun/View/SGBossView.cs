@@ -83,7 +83,7 @@ public class SGBossView : View
 
     void Target_onHit(Target target)
 	{
-		if (!gameObject.activeInHierarchy) {
+		if (!gameObject.activeInHierarchy || _lastLifeIndex < 0) {
 			return;
 		}
 		Image heart = _lives[_lastLifeIndex];

@@ -46,6 +46,7 @@ public class Gun : MonoBehaviour
         EquipGun(skin.gunData, false);
 
         SkinManager.onSkinSelected += OnGunSelected;
+        SpinnyGunMode.onPlayInitialization += OnPlayInitialization;
         SpinnyGunMode.onEnterFieverMode += OnEnterFeverMode;
         SpinnyGunMode.onExitFieverMode += OnExitFeverMode;
     }
@@ -53,6 +54,7 @@ public class Gun : MonoBehaviour
     private void OnDestroy()
     {
         SkinManager.onSkinSelected -= OnGunSelected;
+        SpinnyGunMode.onPlayInitialization -= OnPlayInitialization;
         SpinnyGunMode.onEnterFieverMode -= OnEnterFeverMode;
         SpinnyGunMode.onExitFieverMode -= OnExitFeverMode;
     }
@@ -161,6 +163,12 @@ public class Gun : MonoBehaviour
         {
             EquipGun(((SGSkinData)selectedSkin).gunData, true);
         }
+    }
+
+    // A run plays the selected gun, not a locked one previewed in the inventory
+    private void OnPlayInitialization()
+    {
+        EquipGun(((SGSkinData)SkinManager.instance.GetSelectedSkin("Gun")).gunData, false);
     }
 
     private void Shoot(bool ammoLogic)
