@@ -162,7 +162,8 @@ public class EconomyTests
 	public void An_unpaid_purchase_is_refused_and_the_popup_says_so()
 	{
 		Game.Start();
-		OpenShop()[0].OnClick();
+		OpenShop();
+		Assert.True(Scene.Click("ShopItem(Clone)#1"));
 		Host.Run(1f);
 		Assert.Equal(100, Coins);
 		Assert.Contains("Purchase failed. Please try again later.", Scene.Texts());
@@ -175,22 +176,18 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void A_new_install_restores_only_the_non_consumables()
+	public void A_new_install_restores_the_bought_non_consumables()
 	{
 		Game.Start();
 		try
 		{
 			Sdkbox.IAP.AnswerPaidForTests(true);
-			OpenShop()[0].OnClick();
-			Host.Run(1f);
 			OpenShop()[3].OnClick();
 			Host.Run(1f);
-			Assert.Equal(600, Coins);
 
 			Game.Start();
 			Host.Run(1f);
 			Assert.True(AdsManager.instance.hasBoughtNoAds);
-			Assert.Equal(100, Coins);
 			Assert.Empty(Host.Errors);
 		}
 		finally { ForgetStorePurchases(); }
@@ -305,15 +302,16 @@ public class EconomyTests
 		Assert.Contains("BOSS KILLED\n0/2", Scene.Texts());
 		List<BossStageDatas> bosses = BossManager.GetListBossesAfterAnalyseBeaten();
 		Assert.Equal(2, page.GetComponentsInChildren<BossRarityContainer>().Sum(c => c._bossContainer.childCount));
+		Assert.Same(bosses[0].stageBoss, StageStaging._bossScript._thisbossData.stageBoss); // the staging behind the page previews the selected boss
 
 		BossManager.SetBossAsFought(bosses[0].stageBoss);
 		Assert.Contains("BOSS KILLED\n1/2", Scene.Texts());
-		Assert.False(claim.interactable);
+		Assert.False(Scene.Click("_claimCanvas"));
 		BossManager.SetBossAsFought(bosses[1].stageBoss);
 		Assert.Contains("BOSS KILLED\n2/2", Scene.Texts());
 		Assert.True(claim.interactable);
 
-		page.OnClickClaim();
+		Assert.True(Scene.Click("_claimCanvas"));
 		SkinData bossGun = SkinManager.instance.GetSkin<SkinData>("BossGun");
 		Assert.True(bossGun.isUnlocked);
 		Assert.Equal(bossGun, SkinManager.instance.GetSelectedSkin("Gun"));

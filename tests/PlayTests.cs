@@ -7,9 +7,10 @@ using Xunit;
 public class PlayTests
 {
 	static SpinnyGunMode Mode => MainProcess.instance.GetMode<SpinnyGunMode>();
+	static int Ammo => Gun.GetComponent<global::Gun>().ammo;
 
 	// Waits until the spinning gun points at an enemy target (or, to miss, away from every target), then touches the screen.
-	static void ShootAtEnemy() => TouchWhen(t => t != null && !t.isAlly && Angle(t) < 4f, true);
+	internal static void ShootAtEnemy() => TouchWhen(t => t != null && !t.isAlly && Angle(t) < 4f, true);
 	static void Miss() => TouchWhen(t => t == null || Angle(t) > 30f, false);
 
 	static Transform Gun => GameObject.FindGameObjectWithTag("Player").transform;
@@ -31,7 +32,7 @@ public class PlayTests
 		Assert.Fail("the gun never took aim");
 	}
 
-	static void Play()
+	internal static void Play()
 	{
 		Assert.True(Scene.Click("Play"));
 		Host.Run(2f);
@@ -66,7 +67,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void From_stage_four_a_game_over_offers_a_save_me_that_goes_on()
+	public void From_stage_four_a_game_over_offers_a_save_me_that_goes_on_through_the_boss()
 	{
 		Game.Start();
 		Play();
@@ -84,6 +85,32 @@ public class PlayTests
 
 		while (Mode.currentStage < 5) ShootAtEnemy();
 		Assert.Contains(Mode.spawnedTargets, t => t.isBoss);
+		while (Mode.currentStage < 6) ShootAtEnemy();
+		Host.Run(7f);
+		Assert.Equal(20, ProgressionManager.instance.GetXP()); // the common boss's XP, paid by the boss view
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void The_back_key_pauses_the_run_until_ok_is_pressed()
+	{
+		Game.Start();
+		while (Scene.Click("_mainButton")) Host.Run(1f); // the daily gift and its coins
+		Play();
+		int ammo = Ammo;
+		Host.PressKey(KeyCode.Escape);
+		Host.Run(1f);
+		Assert.True(PopupView.GetPopup<SGPausePopup>().isActiveAndEnabled);
+		Assert.Equal(0f, Time.timeScale);
+		Host.Touch(Vector2.zero);
+		Host.Run(0.5f);
+		Assert.Equal(ammo, Ammo);
+
+		Assert.True(Scene.Click("_mainButton"));
+		Assert.Equal(1f, Time.timeScale);
+		Host.Touch(Vector2.zero);
+		Host.Run(0.5f);
+		Assert.Equal(ammo - 1, Ammo);
 		Assert.Empty(Host.Errors);
 	}
 

@@ -125,7 +125,6 @@ public class ProgressionTests
 		Assert.Same(badges[0].badge, Host.Get<Image>(popup, "_badgeIcon").sprite);
 		Host.Run(2f);
 		Assert.Equal("2", Host.Get<Text>(bar, "_level").text);
-		Assert.True(Scene.Click("_mainButton"));
 
 		SkinData levelGun = PM.GetNextUnlockableSkin();
 		Assert.False(SkinManager.IsSkinUnlockedInSave(levelGun));

@@ -26,13 +26,9 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void Ads_show_rewarded_videos_paced_interstitials_and_the_banner()
+	public void Ads_show_rewarded_videos_and_the_banner()
 	{
 		Game.Start();
-		Ads.ShowInterstitialIfPossible();
-		Ads.ShowInterstitialIfPossible();
-		Assert.Equal(1, HZInterstitialAd.shownCount);
-
 		Ads.FetchRewardedVideo();
 		bool? rewarded = null;
 		Assert.True(Ads.ShowRewardedVideo(success => rewarded = success));
@@ -41,36 +37,41 @@ public class ServicesTests
 		Assert.True(Ads.ShowRewardedVideo(success => rewarded = !success)); // the answer came back: the next one is not refused
 		Assert.False(rewarded);
 
-		HZBannerAd.isShowing = false;
 		PlayToGameOver();
 		Assert.Equal(1, HZBannerAd.shownCount);
 		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
-	public void Interstitials_wait_for_the_timer_of_play_time_and_remove_ads_stops_every_ad_but_rewarded_videos()
+	public void A_boss_kill_shows_an_interstitial_when_the_timer_of_play_time_allows_and_remove_ads_stops_every_ad_but_rewarded_videos()
 	{
 		Game.Start();
-		Ads.ShowInterstitialIfPossible();
-		Assert.Equal(60f, Ads.interstitialTimer);
-		Assert.True(Scene.Click("Play"));
-		Host.Run(30f);
-		Assert.InRange(Ads.interstitialTimer, 29f, 31f);
+		var rifle = SkinManager.instance.GetSkin<SkinData>("Rifle");
+		SkinManager.instance.UnlockSkin(rifle, true);
+		SkinManager.instance.SetSelectedSkin(rifle); // ammo for the bosses
+		PlayTests.Play();
+		while (Mode.currentStage < 6) PlayTests.ShootAtEnemy();
+		Host.Run(7f);
+		Assert.Equal(1, HZInterstitialAd.shownCount);
+		float timer = Ads.interstitialTimer;
 		Mode.Pause();
 		Host.Run(40f);
-		Assert.InRange(Ads.interstitialTimer, 29f, 31f);
-		Ads.ShowInterstitialIfPossible();
+		Assert.Equal(timer, Ads.interstitialTimer);
 		Mode.Continue();
-		Host.Run(31f);
-		Ads.ShowInterstitialIfPossible();
-		Assert.Equal(2, HZInterstitialAd.shownCount);
+		while (Mode.currentStage < 11) PlayTests.ShootAtEnemy();
+		Host.Run(7f);
+		Assert.Equal(1, HZInterstitialAd.shownCount); // the timer had not run out
 
 		Ads.DisableAds(true);
+		Host.Run(60f);
+		Assert.True(Ads.interstitialTimer <= 0f);
+		while (Mode.currentStage < 16) PlayTests.ShootAtEnemy();
+		Host.Run(7f);
+		Assert.Equal(1, HZInterstitialAd.shownCount);
 		Game.Start(keepSave: true);
 		Ads.ShowBanner();
-		Ads.ShowInterstitialIfPossible();
 		Assert.True(Ads.IsAdsDisabled());
-		Assert.Equal(0, HZBannerAd.shownCount + HZInterstitialAd.shownCount);
+		Assert.Equal(0, HZBannerAd.shownCount);
 		Ads.FetchRewardedVideo();
 		Assert.True(Ads.ShowRewardedVideo());
 		Assert.Empty(Host.Errors);

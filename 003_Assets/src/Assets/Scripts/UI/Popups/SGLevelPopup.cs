@@ -27,10 +27,10 @@ public class SGLevelPopup : Popup
 	protected override void OnShow()
 	{
 		SetUIElementsActive(
-			true,
-			false,
-			true,
-			!_temporaryDisplay);
+			title:true,
+			text:false,
+			mainButton:true,
+			additionalButton:!_temporaryDisplay);
         
 		Canvas.ForceUpdateCanvases();
 

@@ -22,10 +22,10 @@ public class SGPausePopup : Popup
         _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.LKEY_OK);
         
         SetUIElementsActive(
-            true,
-            false,
-            true,
-            true);
+            title:true,
+            text:false,
+            mainButton:true,
+            additionalButton:true);
         
         _pauseBtns.SetActive(true);
         _credits.SetActive(false);
