@@ -1,7 +1,6 @@
 // Stand-in for Unity's Component, Behaviour and MonoBehaviour (no engine here)
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityStandIn;
 
 namespace UnityEngine
@@ -14,25 +13,17 @@ namespace UnityEngine
 		public GameObject gameObject => _go;
 		public Transform transform => _go?.transform;
 		public override string name { get => _go != null ? _go.name : base.name; set { if (_go != null) _go.name = value; else base.name = value; } }
-		public string tag { get => _go.tag; set => _go.tag = value; }
 		public bool CompareTag(string tag) => _go.CompareTag(tag);
 
 		public T GetComponent<T>() => _go.GetComponent<T>();
 		public Component GetComponent(Type type) => _go.GetComponent(type);
-		public bool TryGetComponent<T>(out T component) => _go.TryGetComponent(out component);
 		public T[] GetComponents<T>() => _go.GetComponents<T>();
-		public void GetComponents<T>(List<T> results) => _go.GetComponents(results);
 		public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) => _go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => _go.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => _go.GetComponentsInChildren<T>(includeInactive);
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => _go.GetComponentsInChildren(includeInactive, results);
 		public T GetComponentInParent<T>() => _go.GetComponentInParent<T>();
-		public T GetComponentInParent<T>(bool includeInactive) => _go.GetComponentInParent<T>(includeInactive);
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) => _go.GetComponentsInParent<T>(includeInactive);
-
-		public void SendMessage(string methodName) => _go.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => _go.SendMessage(methodName, value);
 	}
 
 	public class Behaviour : Component
@@ -58,17 +49,8 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal readonly List<(string method, float time)> _invokes = new List<(string, float)>();
-
-
 		public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Host.CallMessage(this, methodName, null, false));
 		public void StopCoroutine(Coroutine routine) => Host.StopCoroutine(this, routine, null);
-		public void StopCoroutine(IEnumerator routine) => Host.StopCoroutine(this, null, routine);
 		public void StopAllCoroutines() => Host.StopCoroutine(this, null, null);
-
-		public void Invoke(string methodName, float time) => _invokes.Add((methodName, Time.time + time));
-		public bool IsInvoking() => _invokes.Count > 0;
-		public bool IsInvoking(string methodName) => _invokes.Exists(i => i.method == methodName);
 	}
 }

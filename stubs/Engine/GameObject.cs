@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal bool _building;
 		string _tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
 		public GameObject(string name, params Type[] components)
 		{
@@ -62,8 +61,7 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			if (componentType.IsInstanceOfType(transform)) return transform;
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			Attach(c);
@@ -87,17 +85,13 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type) => _components.FirstOrDefault(c => type.IsInstanceOfType(c) && Alive(c));
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
 		public Component[] GetComponents(Type type) => _components.Where(c => type.IsInstanceOfType(c) && Alive(c)).ToArray();
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 		public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 		public T GetComponentInParent<T>(bool includeInactive)
 		{
@@ -125,9 +119,6 @@ namespace UnityEngine
 			foreach (Transform child in transform._children.ToArray())
 				foreach (GameObject g in child.gameObject.Tree(includeInactive)) yield return g;
 		}
-
-		public void SendMessage(string methodName) => Host.SendMessageTo(this, methodName, null, false, true);
-		public void SendMessage(string methodName, object value) => Host.SendMessageTo(this, methodName, value, true, true);
 
 		public static GameObject Find(string name) => Host.FindGameObject(name);
 		public static GameObject FindGameObjectWithTag(string tag) => Host.LiveObjects.FirstOrDefault(g => g.activeInHierarchy && g.CompareTag(tag));

@@ -7,14 +7,7 @@ namespace UnityEngine
 	[Serializable]
 	public struct LayerMask
 	{
-		[SerializeField] int m_Mask;
-
-		public int value { get => m_Mask; set => m_Mask = value; }
-		public static implicit operator int(LayerMask mask) => mask.m_Mask;
-		public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
-
 		public static int NameToLayer(string layerName) => Array.IndexOf(Host.Layers, layerName);
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? Host.Layers[layer] ?? "" : "";
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;
@@ -63,7 +56,6 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static int sceneCount => Host.SceneCount;
-		public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
 			if (!Host.LoadScene(sceneName, mode == LoadSceneMode.Single))

@@ -36,11 +36,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, true, position, rotation);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true, position, rotation);
-		public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, true, null, null);
 		public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
 
 		public static void Destroy(Object obj) => Destroy(obj, 0f);
 		public static void Destroy(Object obj, float t)
@@ -60,11 +56,7 @@ namespace UnityEngine
 		}
 
 		public static Object FindObjectOfType(Type type) => Host.FindObjects(type, false).FirstOrDefault();
-		public static Object FindObjectOfType(Type type, bool includeInactive) => Host.FindObjects(type, includeInactive).FirstOrDefault();
 		public static T FindObjectOfType<T>() where T : Object => (T)Host.FindObjects(typeof(T), false).FirstOrDefault();
-		public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)Host.FindObjects(typeof(T), includeInactive).FirstOrDefault();
-		public static Object[] FindObjectsOfType(Type type) => Host.FindObjects(type, false).ToArray();
 		public static T[] FindObjectsOfType<T>() where T : Object => Host.FindObjects(typeof(T), false).Cast<T>().ToArray();
-		public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Host.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
 	}
 }

@@ -4,8 +4,8 @@ using UnityStandIn;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum SimulationMode { FixedUpdate = 0, Update = 1, Script = 2 }
+	public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
+	public enum SimulationMode { FixedUpdate = 0, Script = 2 }
 
 	public class Rigidbody : Component
 	{

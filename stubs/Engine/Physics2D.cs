@@ -6,8 +6,8 @@ using UnityStandIn;
 
 namespace UnityEngine
 {
-	public enum ForceMode2D { Force = 0, Impulse = 1 }
-	public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+	public enum ForceMode2D { Impulse = 1 }
+	public enum RigidbodyType2D { Dynamic = 0, Static = 2 }
 
 	public abstract class Collider2D : Behaviour
 	{
@@ -17,12 +17,10 @@ namespace UnityEngine
 		public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
 		public Vector2 offset { get => m_Offset; set => m_Offset = value; }
 		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
-		public Bounds bounds { get { Vector2 e = Extents(); return new Bounds(Center, new Vector3(e.x * 2f, e.y * 2f, 0f)); } }
 
 		internal Vector2 Center => transform.TransformPoint(offset);
 		internal Vector2 Scale { get { Vector3 s = transform.lossyScale; return new Vector2(Math.Abs(s.x), Math.Abs(s.y)); } }
 		internal float Angle => transform.eulerAngles.z * Mathf.Deg2Rad;
-		internal abstract Vector2 Extents();
 		internal abstract bool Contains(Vector2 p);
 		// Entry along the unit direction d from o, within max: distance and surface normal.
 		internal abstract bool Cast(Vector2 o, Vector2 d, float max, out float distance, out Vector2 normal);
@@ -42,12 +40,6 @@ namespace UnityEngine
 		{
 			Vector2 c = Center, ax = AxisX * Half.x, ay = AxisY * Half.y;
 			return new[] { c + ax + ay, c - ax + ay, c - ax - ay, c + ax - ay };
-		}
-
-		internal override Vector2 Extents()
-		{
-			Vector2[] cs = Corners();
-			return new Vector2(cs.Max(p => p.x) - cs.Min(p => p.x), cs.Max(p => p.y) - cs.Min(p => p.y)) * 0.5f;
 		}
 		internal override bool Contains(Vector2 p) { Vector2 l = ToLocal(p); return Math.Abs(l.x) <= Half.x && Math.Abs(l.y) <= Half.y; }
 		internal override bool Cast(Vector2 o, Vector2 d, float max, out float distance, out Vector2 normal)
@@ -81,7 +73,6 @@ namespace UnityEngine
 		public float radius { get => m_Radius; set => m_Radius = value; }
 
 		internal float WorldRadius => radius * Math.Max(Scale.x, Scale.y);
-		internal override Vector2 Extents() => new Vector2(WorldRadius, WorldRadius);
 		internal override bool Contains(Vector2 p) => (p - Center).sqrMagnitude <= WorldRadius * WorldRadius;
 		internal override bool Cast(Vector2 o, Vector2 d, float max, out float distance, out Vector2 normal)
 		{
@@ -101,7 +92,6 @@ namespace UnityEngine
 	public class Rigidbody2D : Component
 	{
 		internal Vector2 _force;
-		internal Vector2? _moveTo;
 
 		public Vector2 velocity { get; set; }
 		public float angularVelocity { get; set; }
@@ -113,7 +103,6 @@ namespace UnityEngine
 		public float gravityScale { get => m_GravityScale; set => m_GravityScale = value; }
 		public float mass { get => m_Mass; set => m_Mass = value; }
 		public RigidbodyType2D bodyType { get => m_BodyType; set => m_BodyType = value; }
-		public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
 		public bool simulated { get => m_Simulated; set => m_Simulated = value; }
 		public Vector2 position
 		{
@@ -126,13 +115,11 @@ namespace UnityEngine
 			set => transform.rotation = Quaternion.Euler(0f, 0f, value);
 		}
 
-		public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
 		public void AddForce(Vector2 force, ForceMode2D mode)
 		{
 			if (mode == ForceMode2D.Impulse) velocity += force / mass;
 			else _force += force;
 		}
-		public void MovePosition(Vector2 position) => _moveTo = position;
 	}
 
 	public struct RaycastHit2D
@@ -141,21 +128,16 @@ namespace UnityEngine
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform => collider != null ? collider.transform : null;
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
 	public static class Physics2D
 	{
-		public const int AllLayers = -1;
 		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 		static HashSet<(Collider2D, Collider2D)> _touching = new HashSet<(Collider2D, Collider2D)>();
 
 		static IEnumerable<Collider2D> Colliders() => Host.LiveObjects.Where(g => g.activeInHierarchy).ToArray()
 			.SelectMany(g => g._components.OfType<Collider2D>()).Where(c => !c._destroyed && c.enabled && (c.attachedRigidbody == null || c.attachedRigidbody.simulated));
 
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, Mathf.Infinity, AllLayers);
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, AllLayers);
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
 		{
 			var hit = new RaycastHit2D();
@@ -181,7 +163,6 @@ namespace UnityEngine
 			foreach (Rigidbody2D rb in Host.LiveObjects.Where(g => g.activeInHierarchy).ToArray().SelectMany(g => g._components.OfType<Rigidbody2D>()).ToArray())
 			{
 				if (rb._destroyed || !rb.simulated || rb.bodyType == RigidbodyType2D.Static) continue;
-				if (rb._moveTo.HasValue) { rb.position = rb._moveTo.Value; rb._moveTo = null; continue; }
 				if (rb.bodyType == RigidbodyType2D.Dynamic)
 				{
 					rb.velocity += (gravity * rb.gravityScale + rb._force / rb.mass) * dt;

@@ -39,12 +39,9 @@ namespace UnityEngine
 		static void Set(string key, object value) { _values[key] = value; Save(); }
 
 		public static void SetInt(string key, int value) => Set(key, value);
-		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value ?? "");
 		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => _values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key) => GetFloat(key, 0f);
-		public static float GetFloat(string key, float defaultValue) => _values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => _values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		public static bool HasKey(string key) => _values.ContainsKey(key);

@@ -105,9 +105,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 right { get => rotation * Vector3.right; set => rotation = FromTo(Vector3.right, value); }
 		public Vector3 up { get => rotation * Vector3.up; set => rotation = FromTo(Vector3.up, value); }
-		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 
 		static Quaternion FromTo(Vector3 from, Vector3 to)
 		{
@@ -119,7 +117,6 @@ namespace UnityEngine
 		}
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) => _localRotation = _localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
-		public void Rotate(Vector3 eulers) => Rotate(eulers.x, eulers.y, eulers.z);
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -137,7 +134,7 @@ namespace UnityEngine
 
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis { Horizontal = 0, Vertical = 1 }
+		public enum Axis { Horizontal = 0 }
 
 		internal override void CopyFrom(Transform s)
 		{

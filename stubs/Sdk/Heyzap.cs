@@ -67,7 +67,6 @@ namespace Heyzap
 
 		public static void SetDisplayListener(AdDisplayListener listener) { _listener = listener; }
 		public static void Fetch() { HeyzapAds.Fetch(ref _available, _listener); }
-		public static bool IsAvailable() { return _available && !HeyzapAds.noFill; }
 
 		public static void Show()
 		{
@@ -94,8 +93,6 @@ namespace Heyzap
 
 	public class HZBannerShowOptions
 	{
-		public const string POSITION_TOP = "top", POSITION_BOTTOM = "bottom";
-		public string Position = POSITION_BOTTOM;
 	}
 
 	public static class HZBannerAd

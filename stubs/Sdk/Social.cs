@@ -9,8 +9,6 @@ namespace UnityEngine.SocialPlatforms
 	{
 		void Authenticate(Action<bool> callback);
 		bool authenticated { get; }
-		string userName { get; }
-		string id { get; }
 	}
 }
 
@@ -22,7 +20,6 @@ namespace UnityEngine
 		{
 			public bool authenticated { get; private set; }
 			public string userName { get { return "Local user"; } }
-			public string id { get { return "local"; } }
 
 			public void Authenticate(Action<bool> callback)
 			{

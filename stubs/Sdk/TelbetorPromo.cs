@@ -9,8 +9,6 @@ namespace TORDATRA.TelbetorStarterKit
 
 		// Settable by tests: the player's country falls under GDPR.
 		public static bool countryGdpr;
-		public static bool isGdprWindowOpen { get; private set; }
-		static bool? _gdprOptin;
 
 		public static void RequestTelbetorPromo()
 		{
@@ -19,23 +17,13 @@ namespace TORDATRA.TelbetorStarterKit
 
 		public static bool IsTelbetorCountryGdpr() { return countryGdpr; }
 
-		// Outside GDPR countries consent is implied; inside, only the window's answer gives it.
-		public static bool IsTelbetorGdprOptin() { return !countryGdpr || _gdprOptin == true; }
+		// Outside GDPR countries consent is implied; inside, only the window's answer would give it, and no window answers here.
+		public static bool IsTelbetorGdprOptin() { return !countryGdpr; }
 
 		public static void FetchTelbetorSquare() { } // no promo square to load: squareIsReady never comes
 		public static void ShowTelbetorSquare(float x, float y) { }
 		public static void RemoveTelbetorSquare() { }
 
-		public static void OpenTelbetorGdprWindow() { isGdprWindowOpen = true; }
-
-		// The player's answer in the GDPR window (a test or the example plays the player).
-		public static void AnswerGdprWindow(bool optin)
-		{
-			if (!isGdprWindowOpen)
-				return;
-			isGdprWindowOpen = false;
-			_gdprOptin = optin;
-			Host.SendMessage(RECEIVER, "isGdpr", optin ? "true" : "false");
-		}
+		public static void OpenTelbetorGdprWindow() { }
 	}
 }

@@ -24,7 +24,6 @@ namespace UnityEngine.Events
 		}
 
 		protected void Add(Delegate call) { if (call != null) _listeners.Add(call); }
-		protected void Remove(Delegate call) { _listeners.RemoveAll(d => d.Equals(call)); }
 		protected Delegate[] Calls => _listeners.ToArray();
 
 		public void RemoveAllListeners() { _listeners.Clear(); }
@@ -34,7 +33,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void Invoke() { InvokePersistent(); foreach (Delegate d in Calls) ((UnityAction)d)(); }
 	}
 
@@ -49,7 +47,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) { foreach (Delegate d in Calls) ((UnityAction<T0>)d)(arg0); }
 	}
 
@@ -57,7 +54,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
 		public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in Calls) ((UnityAction<T0, T1>)d)(arg0, arg1); }
 	}
 }

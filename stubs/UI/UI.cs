@@ -1,17 +1,7 @@
-// Stand-in for Unity's UnityEngine.UI components (no engine here: plain state, no drawing, no layout pass; a click is Button.OnPointerClick)
+// Stand-in for Unity's UnityEngine.UI components (no engine here: plain state, no drawing, no layout pass; a click is Button.onClick.Invoke)
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-
-namespace UnityEngine
-{
-	public enum TextAnchor
-	{
-		UpperLeft = 0, UpperCenter = 1, UpperRight = 2,
-		MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5,
-		LowerLeft = 6, LowerCenter = 7, LowerRight = 8,
-	}
-}
 
 namespace UnityEngine.UI
 {
@@ -19,32 +9,22 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		[SerializeField] Color m_Color = Color.white;
-		[SerializeField] Material m_Material;
-		[SerializeField] bool m_RaycastTarget = true;
 
 		public virtual Color color { get => m_Color; set => m_Color = value; }
-		public virtual Material material { get => m_Material; set => m_Material = value; }
-		public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
 
 		public RectTransform rectTransform => transform as RectTransform;
 		public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
-		public Canvas canvas => GetComponentInParent<Canvas>();
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable = true;
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-
 		[SerializeField] float m_FillAmount = 1f;
 
 		public Sprite sprite;
-		public Type type = Type.Simple;
-		public bool preserveAspect;
 
 		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 	}
@@ -52,7 +32,6 @@ namespace UnityEngine.UI
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture;
-		public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 	}
 
 	public class Text : MaskableGraphic
@@ -60,12 +39,9 @@ namespace UnityEngine.UI
 		[SerializeField] protected string m_Text = string.Empty;
 
 		public Font font;
-		public int fontSize = 14;
 		public FontStyle fontStyle = FontStyle.Normal;
 		public bool resizeTextForBestFit;
-		public int resizeTextMinSize = 10;
 		public int resizeTextMaxSize = 40;
-		public TextAnchor alignment = TextAnchor.UpperLeft;
 
 		public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
 	}
@@ -74,8 +50,6 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		[SerializeField] bool m_Interactable = true;
-
-		public Graphic targetGraphic;
 
 		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 
@@ -93,19 +67,11 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		[SerializeField] UnityEvent m_OnClick = new UnityEvent();
 
 		public UnityEvent onClick { get => m_OnClick; set => m_OnClick = value; }
-
-		/// <summary>A tap on the button: onClick runs when the button is active and interactable.</summary>
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
-			if (!IsActive() || !IsInteractable()) return;
-			m_OnClick.Invoke();
-		}
 	}
 
 	[RequireComponent(typeof(RectTransform))]
@@ -118,10 +84,8 @@ namespace UnityEngine.UI
 		public bool horizontal = true;
 		public bool vertical = true;
 		public bool inertia = true;
-		public Vector2 velocity;
 
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-		public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
 		RectTransform viewRect => viewport != null ? viewport : (RectTransform)transform;
 
@@ -134,9 +98,7 @@ namespace UnityEngine.UI
 		public float horizontalNormalizedPosition { get => GetNormalizedPosition(0); set => SetNormalizedPosition(value, 0); }
 		public float verticalNormalizedPosition { get => GetNormalizedPosition(1); set => SetNormalizedPosition(value, 1); }
 
-		public void StopMovement() { velocity = Vector2.zero; }
-
-		public virtual void OnBeginDrag(PointerEventData eventData) { velocity = Vector2.zero; }
+		public virtual void OnBeginDrag(PointerEventData eventData) { }
 		public virtual void OnEndDrag(PointerEventData eventData) { }
 
 		/// <summary>Moves the content with the pointer along the allowed axes.</summary>
@@ -186,55 +148,30 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class Mask : UIBehaviour
 	{
-		public bool showMaskGraphic = true;
 	}
 
 	[RequireComponent(typeof(RectTransform))]
 	public class LayoutElement : UIBehaviour
 	{
-		public bool ignoreLayout;
-		public float minWidth = -1f;
-		public float minHeight = -1f;
 		public float preferredWidth = -1f;
-		public float preferredHeight = -1f;
-		public float flexibleWidth = -1f;
-		public float flexibleHeight = -1f;
 	}
 
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class LayoutGroup : UIBehaviour
 	{
-		public TextAnchor childAlignment = TextAnchor.UpperLeft;
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
-		public float spacing;
-		public bool childForceExpandWidth = true;
-		public bool childForceExpandHeight = true;
-		public bool childControlWidth = true;
-		public bool childControlHeight = true;
 	}
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-	[RequireComponent(typeof(RectTransform))]
-	public class ContentSizeFitter : UIBehaviour
-	{
-		public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
-
-		public FitMode horizontalFit = FitMode.Unconstrained;
-		public FitMode verticalFit = FitMode.Unconstrained;
-	}
-
 	[RequireComponent(typeof(Canvas))]
 	public class CanvasScaler : UIBehaviour
 	{
-		public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
-
-		public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
 		public Vector2 referenceResolution = new Vector2(800f, 600f);
 		public float matchWidthOrHeight;
 	}

@@ -8,13 +8,11 @@ namespace UnityEngine
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
-		public Color backgroundColor = new Color(0.192156866f, 0.3019608f, 0.4745098f, 0f);
 
 		float? _aspect;
 
 		/// <summary>Width / height; follows the screen unless set.</summary>
 		public float aspect { get => _aspect ?? (float)Screen.width / Screen.height; set => _aspect = value; }
-		public void ResetAspect() { _aspect = null; }
 
 		public int pixelWidth => Screen.width;
 		public int pixelHeight => Screen.height;
@@ -46,22 +44,11 @@ namespace UnityEngine
 			return new Vector3(p.x / (halfHeight * aspect) * 0.5f + 0.5f, p.y / halfHeight * 0.5f + 0.5f, p.z);
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			float halfHeight = orthographic ? orthographicSize : position.z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-			Vector3 p = new Vector3((position.x - 0.5f) * 2f * halfHeight * aspect, (position.y - 0.5f) * 2f * halfHeight, position.z);
-			return transform.position + transform.rotation * p;
-		}
-
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 v = WorldToViewportPoint(position);
 			return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
 		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
-
-		public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
 	}
 
 	/// <summary>The phone screen; the host may set its size (a portrait 1080x1920 phone by default).</summary>
@@ -69,7 +56,5 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1080;
 		public static int height { get; set; } = 1920;
-		public static float dpi { get; set; } = 420f;
-		public static Rect safeArea => new Rect(0f, 0f, width, height);
 	}
 }

@@ -27,24 +27,6 @@ namespace UnityEngine
 		[SerializeField] GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
 		[SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-		public GradientColorKey[] colorKeys
-		{
-			get => (GradientColorKey[])m_ColorKeys.Clone();
-			set { m_ColorKeys = (GradientColorKey[])value.Clone(); Array.Sort(m_ColorKeys, (a, b) => a.time.CompareTo(b.time)); }
-		}
-
-		public GradientAlphaKey[] alphaKeys
-		{
-			get => (GradientAlphaKey[])m_AlphaKeys.Clone();
-			set { m_AlphaKeys = (GradientAlphaKey[])value.Clone(); Array.Sort(m_AlphaKeys, (a, b) => a.time.CompareTo(b.time)); }
-		}
-
-		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-		{
-			this.colorKeys = colorKeys;
-			this.alphaKeys = alphaKeys;
-		}
-
 		public Color Evaluate(float time)
 		{
 			Color c = Color.white;

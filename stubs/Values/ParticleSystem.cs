@@ -6,23 +6,13 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		[SerializeField] float _duration = 5f;
-		[SerializeField] bool _loop = true;
-		[SerializeField] MinMaxGradient _startColor = new MinMaxGradient(Color.white);
 		[SerializeField] MinMaxGradient _colorOverLifetime = new MinMaxGradient(Color.white);
-		bool _playing;
-
-		public bool isPlaying => _playing;
-		public bool isStopped => !_playing;
 
 		public MainModule main => new MainModule(this);
 		public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
 
-		public void Play() { _playing = true; }
-		public void Play(bool withChildren) { _playing = true; }
-		public void Stop() { _playing = false; }
-		public void Stop(bool withChildren) { _playing = false; }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
+		public void Play() { }
+		public void Stop() { }
 
 		public struct MainModule
 		{
@@ -30,8 +20,6 @@ namespace UnityEngine
 			internal MainModule(ParticleSystem system) { _system = system; }
 
 			public float duration { get => _system._duration; set => _system._duration = value; }
-			public bool loop { get => _system._loop; set => _system._loop = value; }
-			public MinMaxGradient startColor { get => _system._startColor; set => _system._startColor = value; }
 		}
 
 		public struct ColorOverLifetimeModule
@@ -51,12 +39,6 @@ namespace UnityEngine
 			public MinMaxGradient(Color color) { m_Color = color; m_Gradient = null; }
 			public MinMaxGradient(Gradient gradient) { m_Color = Color.white; m_Gradient = gradient; }
 
-			public Color color { get => m_Color; set => m_Color = value; }
-			public Gradient gradient { get => m_Gradient; set => m_Gradient = value; }
-
-			public Color Evaluate(float time) => m_Gradient != null ? m_Gradient.Evaluate(time) : m_Color;
-
-			public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
 			public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
 		}
 	}

@@ -13,21 +13,14 @@ namespace UnityEngine
 		public float height;
 
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
-		public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
-		public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
 		public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
-		public Vector2 center { get => new Vector2(x + width / 2f, y + height / 2f); set { x = value.x - width / 2f; y = value.y - height / 2f; } }
 		public Vector2 min => new Vector2(xMin, yMin);
 		public Vector2 max => new Vector2(xMax, yMax);
 		public float xMin { get => x; set { float old = xMax; x = value; width = old - x; } }
 		public float yMin { get => y; set { float old = yMax; y = value; height = old - y; } }
 		public float xMax { get => x + width; set => width = value - x; }
 		public float yMax { get => y + height; set => height = value - y; }
-
-		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 
 		public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
 		public static bool operator !=(Rect a, Rect b) => !(a == b);
@@ -46,13 +39,7 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-		public Vector3 center { get => m_Center; set => m_Center = value; }
 		public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
-		public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-		public Vector3 min => m_Center - m_Extents;
-		public Vector3 max => m_Center + m_Extents;
-
-		public bool Contains(Vector3 point) => point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y && point.z >= min.z && point.z <= max.z;
 
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
 	}

@@ -10,8 +10,6 @@ namespace UnityEngine
 		bool _ownsMaterial;
 
 		public bool enabled { get => _enabled; set => _enabled = value; }
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 
 		public Material sharedMaterial
 		{
@@ -39,20 +37,11 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
-		public bool flipY;
 	}
 
 	public class TrailRenderer : Renderer
 	{
 		public float time = 5f;
-		public bool emitting = true;
-
-		public void Clear() { }
-	}
-
-	public class MeshRenderer : Renderer
-	{
 	}
 
 	public sealed class MeshFilter : Component
@@ -69,8 +58,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
 
-		public static Shader Find(string name) => new Shader { name = name };
-
 		public static int PropertyToID(string name)
 		{
 			if (!s_Ids.TryGetValue(name, out int id))
@@ -86,11 +73,8 @@ namespace UnityEngine
 	{
 		readonly Dictionary<int, Texture> _textures = new Dictionary<int, Texture>();
 		readonly Dictionary<int, Color> _colors = new Dictionary<int, Color>();
-		readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
 
 		public Shader shader;
-
-		public Material(Shader shader) { this.shader = shader; }
 
 		public Material(Material source)
 		{
@@ -98,7 +82,6 @@ namespace UnityEngine
 			shader = source.shader;
 			_textures = new Dictionary<int, Texture>(source._textures);
 			_colors = new Dictionary<int, Color>(source._colors);
-			_floats = new Dictionary<int, float>(source._floats);
 		}
 
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
@@ -112,10 +95,6 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 		public Color GetColor(int nameID) => _colors.TryGetValue(nameID, out Color c) ? c : Color.white;
 		public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-		public void SetFloat(int nameID, float value) { _floats[nameID] = value; }
-		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
-		public float GetFloat(int nameID) => _floats.TryGetValue(nameID, out float f) ? f : 0f;
-		public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
 	}
 
 	public class Texture : Object
@@ -127,37 +106,20 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		readonly Color[] _pixels;
-
 		public TextureFormat format { get; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false) { }
-		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
 
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
 		{
 			this.width = width;
 			this.height = height;
 			format = textureFormat;
-			_pixels = new Color[width * height];
 		}
 
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color;
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, width - 1);
-			y = Mathf.Clamp(y, 0, height - 1);
-			return _pixels[y * width + x];
-		}
-
-		public Color[] GetPixels() => (Color[])_pixels.Clone();
+		public void SetPixel(int x, int y, Color color) { }
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 	}
 
 	public sealed class Sprite : Object
@@ -181,20 +143,15 @@ namespace UnityEngine
 	public sealed class Font : Object
 	{
 		public Font() { }
-		public Font(string name) { this.name = name; }
 
-		public void RequestCharactersInTexture(string characters) { }
-		public void RequestCharactersInTexture(string characters, int size) { }
 		public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
 	}
 
 	public class TextAsset : Object
 	{
-		public TextAsset() : this(string.Empty) { }
 		public TextAsset(string text) { this.text = text; }
 
 		public string text { get; }
-		public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
 	}
 }
 
@@ -203,6 +160,5 @@ namespace UnityEngine.Rendering
 	public sealed class SortingGroup : Behaviour
 	{
 		public string sortingLayerName = "Default";
-		public int sortingOrder;
 	}
 }

@@ -16,7 +16,5 @@ namespace UnityEngine
 			if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
 			File.WriteAllBytes(path, Convert.FromBase64String(BlankPng));
 		}
-
-		public static void CaptureScreenshot(string filename, int superSize) { CaptureScreenshot(filename); }
 	}
 }

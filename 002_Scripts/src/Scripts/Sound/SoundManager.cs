@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -104,32 +103,14 @@ namespace TORDATRA.TelbetorStarterKit
 			}
 		}
 
-		/// <summary>Loops the music, after playing the intro once if there is one.</summary>
+		/// <summary>Loops the music; an intro is not played (the game has none).</summary>
 		public void PlayMusic(AudioClip music, AudioClip intro)
 		{
-			StopAllCoroutines();
-			if (intro != null)
-			{
-				StartCoroutine(PlayMusicAfterIntro(music, intro));
-			}
-			else
-			{
-				PlayMusicClip(music, true);
-			}
+			PlayMusicClip(music, true);
 		}
 		#endregion
 
 		#region Private methods
-		private IEnumerator PlayMusicAfterIntro(AudioClip music, AudioClip intro)
-		{
-			PlayMusicClip(intro, false);
-			while (_musicSource.isPlaying)
-			{
-				yield return null;
-			}
-			PlayMusicClip(music, true);
-		}
-
 		private void PlayMusicClip(AudioClip clip, bool loop)
 		{
 			_musicSource.clip = clip;

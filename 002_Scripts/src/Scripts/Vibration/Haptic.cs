@@ -7,13 +7,7 @@ namespace TORDATRA.TelbetorStarterKit
 	{
 		public enum FeedbackMode
 		{
-			Selection,
-			Success,
-			Warning,
-			Failure,
-			LightImpact,
-			MediumImpact,
-			HeavyImpact
+			Selection
 		}
 	}
 }

@@ -10,8 +10,8 @@ namespace TORDATRA.TelbetorStarterKit
 		private const string ENABLED_KEY = "VIBRATION_ENABLED";
 
 		// Per Haptic.FeedbackMode, in its order: duration (ms) and amplitude (1-255) of the Android one-shot vibration.
-		private static readonly long[] _durations = { 10, 30, 40, 60, 20, 40, 70 };
-		private static readonly int[] _amplitudes = { 60, 150, 200, 255, 40, 120, 255 };
+		private static readonly long[] _durations = { 10 };
+		private static readonly int[] _amplitudes = { 60 };
 
 		private static AndroidJavaObject _vibrator;
 

@@ -2,7 +2,5 @@ namespace TORDATRA.TelbetorStarterKit.InApp
 {
     public enum BuyType
     {
-        Iap,
-        Video
     }
 }

@@ -2,7 +2,5 @@ namespace TORDATRA.TelbetorStarterKit.InApp
 {
     public enum IapType
     {
-        Currency,
-        Skin
     }
 }

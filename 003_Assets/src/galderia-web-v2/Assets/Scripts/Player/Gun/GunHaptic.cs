@@ -1,5 +1,4 @@
 using System;
-using TORDATRA.TelbetorStarterKit;
 
 /// <summary>
 /// Haptic feedback a gun gives when it fires
@@ -7,5 +6,4 @@ using TORDATRA.TelbetorStarterKit;
 [Serializable]
 public class GunHaptic
 {
-    public Haptic.FeedbackMode mode;
 }
