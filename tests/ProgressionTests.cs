@@ -48,12 +48,13 @@ public class ProgressionTests
 		Assert.Equal(coins + 30, Coins);
 		Assert.Equal(15, PM.GetXP());
 		Assert.True(Host.Get<GameObject>(items[0], "_claimedObject").activeSelf);
+		Assert.False(items[0].skipButton().gameObject.activeInHierarchy); // hidden with the unclaimed part
 
 		Press(page, "_claimButton");
 		Assert.True(PM.GetMissionGlobalClaim());
 		Assert.Equal(coins + 30 + 45, Coins);
 		Assert.Equal(15 + 23, PM.GetXP());
-		Assert.True(Host.Get<GameObject>(Host.Get<MissionBonus>(page, "_bonusMission"), "_claimedObj").activeSelf);
+		Assert.True(Host.Get<GameObject>(Host.Get<MissionBonus>(page, "_bonusMission"), "_claimedObj").activeInHierarchy);
 		Assert.False(Host.Get<CanvasGroup>(page, "_claimBtnCanvas").interactable);
 		Assert.Empty(Host.Errors);
 	}

@@ -156,7 +156,7 @@ public class ServicesTests
 		Assert.Equal(new[] { "https://www.facebook.com/telbetor" }, Host.OpenedUrls);
 
 		var social = Game.Find<SGSocialItemView>();
-		Host.Get<Button>(social, "_button").onClick.Invoke();
+		Assert.True(Scene.Click("SGSocialItemView/_button"));
 		Assert.Contains("https://www.instagram.com/telbetor", Host.OpenedUrls);
 		Assert.False(social.data.isUnlocked);
 		Host.Run(2.1f);
