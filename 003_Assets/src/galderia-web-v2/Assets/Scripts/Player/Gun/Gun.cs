@@ -42,11 +42,10 @@ public class Gun : MonoBehaviour
         _initialRotation = transform.localRotation;
         _initialPositionGun = transform.position;
 
-        SGSkinData skin = SkinManager.instance.GetSelectedSkin("Gun") as SGSkinData;
-        EquipGun(skin.gunData, false);
+        EquipSelectedGun();
 
         SkinManager.onSkinSelected += OnGunSelected;
-        SpinnyGunMode.onPlayInitialization += OnPlayInitialization;
+        SpinnyGunMode.onPlayInitialization += EquipSelectedGun;
         SpinnyGunMode.onEnterFieverMode += OnEnterFeverMode;
         SpinnyGunMode.onExitFieverMode += OnExitFeverMode;
     }
@@ -54,7 +53,7 @@ public class Gun : MonoBehaviour
     private void OnDestroy()
     {
         SkinManager.onSkinSelected -= OnGunSelected;
-        SpinnyGunMode.onPlayInitialization -= OnPlayInitialization;
+        SpinnyGunMode.onPlayInitialization -= EquipSelectedGun;
         SpinnyGunMode.onEnterFieverMode -= OnEnterFeverMode;
         SpinnyGunMode.onExitFieverMode -= OnExitFeverMode;
     }
@@ -165,8 +164,8 @@ public class Gun : MonoBehaviour
         }
     }
 
-    // A run plays the selected gun, not a locked one previewed in the inventory
-    private void OnPlayInitialization()
+    // Also at each run: a run plays the selected gun, not a locked one previewed in the inventory
+    private void EquipSelectedGun()
     {
         EquipGun(((SGSkinData)SkinManager.instance.GetSelectedSkin("Gun")).gunData, false);
     }
