@@ -26,6 +26,7 @@ public static class Program
 				case "click": if (words.Length > 1) Scene.Click(words[1]); break;
 				case "wait": Host.Run(words.Length > 1 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s) ? s : 1f); break;
 				case "screen": foreach (string text in Scene.Texts().Concat(Scene.Buttons().Select(b => "[" + b + "]")).Append(Scene.Field())) Console.WriteLine(text); break;
+				case "swipe": Scene.Swipe(words.Length > 1 && words[1] == "left" ? -1f : 1f); break;
 				case "back": Host.PressKey(KeyCode.Escape); Host.Frame(); break;
 				case "pause": Host.Pause(true); Host.Frame(); break;
 				case "resume": Host.Pause(false); Host.Frame(); break;

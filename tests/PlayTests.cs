@@ -43,6 +43,7 @@ public class PlayTests
 	{
 		Game.Start();
 		Play();
+		Assert.False(Scene.Click("FooterHome"));
 		Assert.Equal(1, Mode.currentStage);
 		Assert.NotEmpty(Mode.spawnedTargets);
 

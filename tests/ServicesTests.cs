@@ -214,11 +214,9 @@ public class ServicesTests
 		Assert.Equal(0, Page);
 		Assert.Contains("Enter", GameObject.Find("FooterGuns").GetComponent<Animator>().firedTriggers);
 
-		var scroll = Pages.GetComponent<ScrollRect>();
-		scroll.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(-800f, 0f) });
-		Pages.GetScrollSnap().OnEndDrag(null);
+		Scene.Swipe(-1f);
 		Assert.Equal(1, Page);
-		Assert.True(Scene.Click("ToGuns"));
+		Scene.Swipe(1f);
 		Assert.Equal(0, Page);
 
 		Host.PressKey(KeyCode.Escape);
@@ -234,7 +232,8 @@ public class ServicesTests
 		Assert.Contains("Settings", Scene.Texts());
 
 		Popups.ClosePopup();
-		Assert.True(Scene.Click("FooterGuns"));
+		Assert.True(Scene.Click("ToGuns"));
+		Assert.Equal(0, Page);
 		Assert.True(Scene.Click("Play"));
 		Host.Run(1f);
 		Assert.False(Pages.isOpen);

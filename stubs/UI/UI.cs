@@ -98,8 +98,18 @@ namespace UnityEngine.UI
 		public float horizontalNormalizedPosition { get => GetNormalizedPosition(0); set => SetNormalizedPosition(value, 0); }
 		public float verticalNormalizedPosition { get => GetNormalizedPosition(1); set => SetNormalizedPosition(value, 1); }
 
-		public virtual void OnBeginDrag(PointerEventData eventData) { }
-		public virtual void OnEndDrag(PointerEventData eventData) { }
+		bool m_Dragging;
+
+		public virtual void OnBeginDrag(PointerEventData eventData) => m_Dragging = true;
+		public virtual void OnEndDrag(PointerEventData eventData) => m_Dragging = false;
+
+		/// <summary>Brings the content back inside its bounds whenever no drag holds it (at once: no easing).</summary>
+		protected virtual void LateUpdate()
+		{
+			if (m_Dragging) return;
+			if (horizontal) SetNormalizedPosition(Mathf.Clamp01(GetNormalizedPosition(0)), 0);
+			if (vertical) SetNormalizedPosition(Mathf.Clamp01(GetNormalizedPosition(1)), 1);
+		}
 
 		/// <summary>Moves the content with the pointer along the allowed axes.</summary>
 		public virtual void OnDrag(PointerEventData eventData)
