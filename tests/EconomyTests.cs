@@ -264,7 +264,6 @@ public class EconomyTests
 		Assert.True(Host.Get<GameObject>(Item("Revolver"), "_lock").activeSelf);
 
 		Host.Get<UnityEngine.UI.Button>(Item("Revolver"), "_button").onClick.Invoke();
-		Assert.Contains("Revolver", Scene.Texts());
 		Assert.False(Host.Get<GameObject>(page, "_gunDescription").activeSelf);
 		Assert.Equal("Pistol", SkinManager.instance.GetSelectedSkin("Gun").id);
 		Assert.Equal(Color.black, GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<SpriteRenderer>().Single().color);

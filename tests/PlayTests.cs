@@ -86,6 +86,9 @@ public class PlayTests
 
 		while (Mode.currentStage < 5) ShootAtEnemy();
 		Assert.Contains(Mode.spawnedTargets, t => t.isBoss);
+		ShootAtEnemy();
+		var bossView = Game.Find<SGBossView>();
+		Assert.Contains(Host.Get<System.Collections.Generic.List<UnityEngine.UI.Image>>(bossView, "_lives"), heart => !heart.color.Equals(bossView.lifeColor)); // the hit darkens a heart
 		while (Mode.currentStage < 6) ShootAtEnemy();
 		Host.Run(7f);
 		Assert.Equal(20, ProgressionManager.instance.GetXP()); // the common boss's XP, paid by the boss view

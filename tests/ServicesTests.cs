@@ -161,6 +161,7 @@ public class ServicesTests
 		Assert.False(social.data.isUnlocked);
 		Host.Run(2.1f);
 		Assert.True(social.data.isUnlocked);
+		Assert.False(Host.Get<GameObject>(social, "_lock").activeSelf); // the inventory refreshes its card
 		Assert.Equal(social.data, SkinManager.instance.GetSelectedSkin(social.data.category));
 		Assert.Empty(Host.Errors);
 	}
