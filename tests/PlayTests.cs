@@ -60,6 +60,9 @@ public class PlayTests
 		int score = StatsManager.instance.currentScore;
 		Assert.True(Object.FindObjectOfType<SpinnyGun.SGGameOverView>().isOpen);
 		Assert.Equal(1, GameOverManager.GetNumberOfGameOvers());
+		Assert.True(Scene.Click("FooterHome"));
+		Host.Run(0.1f);
+		Assert.False(Scene.Click("homeBtn")); // the game-over view closes with the run
 		Assert.Empty(Host.Errors);
 
 		Game.Start(keepSave: true);

@@ -54,7 +54,7 @@ public class ProgressionTests
 		Assert.True(PM.GetMissionGlobalClaim());
 		Assert.Equal(coins + 30 + 50, Coins);
 		Assert.Equal(15 + 25, PM.GetXP());
-		Host.Run(20f);
+		Host.Run(2f);
 		Assert.Equal(Coins.ToString(), Host.Get<Text>(Game.Find<SGCurrencyView>(), "_currencyText").text); // the counter shows what the bonus paid
 		Assert.True(Host.Get<GameObject>(Host.Get<MissionBonus>(page, "_bonusMission"), "_claimedObj").activeInHierarchy);
 		Assert.False(Host.Get<CanvasGroup>(page, "_claimBtnCanvas").interactable);

@@ -24,6 +24,7 @@ namespace SpinnyGun
             _mode = MainProcess.instance.GetMode<SpinnyGunMode>();
 
             GameMode<SpinnyGunMode>.onGameOver += SpinnyGunMode_onGameOver;
+            MainProcess.onModeChanged += MainProcess_onModeChanged;
             replayBtn.onClick.AddListener(OnReplay);
             homeBtn.onClick.AddListener(OnHome);
         }
@@ -31,6 +32,15 @@ namespace SpinnyGun
         private void OnDestroy()
         {
             GameMode<SpinnyGunMode>.onGameOver -= SpinnyGunMode_onGameOver;
+            MainProcess.onModeChanged -= MainProcess_onModeChanged;
+        }
+
+        private void MainProcess_onModeChanged(Mode newMode, Mode previousMode)
+        {
+            if(newMode.id == 0)
+            {
+                Close();
+            }
         }
 
         private void SpinnyGunMode_onGameOver(bool isNewBestScore)
