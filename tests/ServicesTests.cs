@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Heyzap;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
@@ -240,6 +241,22 @@ public class ServicesTests
 		Assert.False(Pages.isOpen);
 		Assert.Equal("Quit", GameObject.Find("FooterGuns").GetComponent<Animator>().firedTriggers.Last());
 		Assert.Empty(Host.Errors);
+	}
+
+	// Unloading the views (as a scene change does) leaves no event of the game, nor of a manager that lives on, calling a destroyed view.
+	[Fact]
+	public void Unloading_the_views_unhooks_them_from_the_events_that_outlive_them()
+	{
+		Game.Start();
+		UnityEngine.Object.Destroy(GameObject.Find("Views"));
+		Host.Frame();
+		var statics = typeof(SpinnyGunMode).Assembly.GetTypes().SelectMany(t => new[] { t, t.BaseType }).Where(t => t != null && !t.ContainsGenericParameters).Distinct()
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Select(f => f.GetValue(null)));
+		var members = Host.Objects.SelectMany(g => g.GetComponents<MonoBehaviour>())
+			.SelectMany(c => c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Select(f => f.GetValue(c)));
+		var held = statics.Concat(members).OfType<Delegate>().SelectMany(d => d.GetInvocationList())
+			.Where(d => d.Target is UnityEngine.Object o && o == null).Select(d => d.Method.DeclaringType.Name + "." + d.Method.Name);
+		Assert.Empty(held);
 	}
 
 	[Fact]

@@ -24,6 +24,7 @@ namespace UnityEngine.Events
 		}
 
 		protected void Add(Delegate call) { if (call != null) _listeners.Add(call); }
+		protected void Remove(Delegate call) { _listeners.Remove(call); }
 		protected Delegate[] Calls => _listeners.ToArray();
 
 		public void RemoveAllListeners() { _listeners.Clear(); }
@@ -33,6 +34,7 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { Add(call); }
+		public void RemoveListener(UnityAction call) { Remove(call); }
 		public void Invoke() { InvokePersistent(); foreach (Delegate d in Calls) ((UnityAction)d)(); }
 	}
 

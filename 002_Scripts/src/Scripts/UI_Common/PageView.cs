@@ -99,6 +99,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
 		private void OnDestroy() {
 			MainProcess.onModeChanged -= OnModeChanged;
+			SafeAreaAdapter.OnWidthMatched -= OnWidthMatched;
 			_scrollSnap.onElementFocused -= OnElementFocused;
 		}
 

@@ -57,6 +57,12 @@ public class FooterButtonManager : MonoBehaviour
 		index = currentSelection;
 	}
 
+	private void OnDestroy()
+	{
+		SGGameOverView.onGameOverDisplayed -= OnGameOverDisplayed;
+		SpinnyGunMode.onPlayInitialization -= SpinnyGunMode_OnPlay;
+	}
+
 	private IEnumerator LerpCanvas(float target, float durationToLerp)
 	{
 		if (target <= 0)

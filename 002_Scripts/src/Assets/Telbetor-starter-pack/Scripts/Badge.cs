@@ -14,6 +14,15 @@ public class MissionBadge : Badge {
         TORDATRA.TelbetorStarterKit.ProgressionManager.onDayChanged += Refresh;
     }
 
+    void OnDestroy() {
+        TORDATRA.TelbetorStarterKit.ProgressionManager.onMissionClaimed -= OnPossibleMissionAchievement;
+        TORDATRA.TelbetorStarterKit.ProgressionManager.onMissionIncremented -= OnPossibleMissionAchievement;
+        TORDATRA.TelbetorStarterKit.ProgressionManager.onMissionSkipped -= OnPossibleMissionAchievement;
+        TORDATRA.TelbetorStarterKit.ProgressionManager.onGameEnded -= Refresh;
+        TORDATRA.TelbetorStarterKit.ProgressionManager.onGlobalMissionClaimed -= OnPossibleMissionAchievement;
+        TORDATRA.TelbetorStarterKit.ProgressionManager.onDayChanged -= Refresh;
+    }
+
     // Functions
     // Events
     void OnPossibleMissionAchievement(TORDATRA.TelbetorStarterKit.AchievementData mission) {

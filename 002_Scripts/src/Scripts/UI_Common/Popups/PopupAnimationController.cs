@@ -11,9 +11,14 @@ namespace TORDATRA.TelbetorStarterKit {
 			PopupView.onButtonPressed += OnPopupButtonPressed;
 		}
 
+		private void OnDestroy() {
+			PopupView.onPopupShow -= OnPopupShow;
+			PopupView.onButtonPressed -= OnPopupButtonPressed;
+		}
+
 		/// <summary>When the popup opened.</summary>
 		private void OnPopupShow() {
-			if (_animator != null && _animator.isActiveAndEnabled) {
+			if (_animator != null && _animator.gameObject.activeInHierarchy) {
 				_animator.SetBool("Close", false);
 				_animator.enabled = true;
 			}

@@ -27,6 +27,11 @@ namespace TORDATRA.TelbetorStarterKit {
 			}
 		}
 
+		private void OnDestroy() {
+			StatsManager.onScoreChanged -= OnScoreChanged;
+			StatsManager.onScoreChanged -= OnScoreChangedFormat;
+		}
+
 		private void OnScoreChanged(int newScore) {
 			_text.text = newScore.ToString();
 			if (_animator != null &&

@@ -38,6 +38,13 @@ public class SGMissionPage : MissionPage
         }
     }
 
+    private void OnDestroy()
+    {
+        ProgressionManager.onMissionClaimed -= OnMissionClaimed;
+        ProgressionManager.onGlobalMissionClaimed -= OnGlobalMissionClaimed;
+        SkinManager.onSkinUnlocked -= OnSkinUnlocked;
+    }
+
     private void OnSkinUnlocked(SkinData unlockedSkin, bool isGacha)
     {
         SGAchievements.Increment(SGAchievements.AchievementType.UnlockSkin, 1);

@@ -29,8 +29,15 @@ public class SGPremiumItemView : SkinItemView
 
         _gunImage.sprite = ((SGSkinData)skin).sprite;
         _priceText.text = item.GetPriceString();
+        _buyButton.onClick.RemoveListener(OnBuy);
         _buyButton.onClick.AddListener(OnBuy);
+        IapManager.instance.onProductsLoaded -= OnProductsLoaded;
         IapManager.instance.onProductsLoaded += OnProductsLoaded;
+    }
+
+    private void OnDestroy()
+    {
+        IapManager.instance.onProductsLoaded -= OnProductsLoaded;
     }
 
     // The store's price, once it answers

@@ -5,8 +5,10 @@ class Module
 {
     public static void AdShowFailed() {
         {
-            AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.business.AdBusiness");
-            _Plugin_startTime.CallStatic("showIAd");
+            using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.business.AdBusiness"))
+            {
+                _Plugin_startTime.CallStatic("showIAd");
+            }
 
         }
     }
@@ -19,8 +21,10 @@ class Module
     public static void AdShowBanner()
     {
         {
-            AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.business.AdBusiness");
-            _Plugin_startTime.CallStatic("showBAd");
+            using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.business.AdBusiness"))
+            {
+                _Plugin_startTime.CallStatic("showBAd");
+            }
 
         }
     }
@@ -28,8 +32,10 @@ class Module
     public static void HideText()
     {
         {
-            AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal");
-            _Plugin_startTime.CallStatic("removeText");
+            using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal"))
+            {
+                _Plugin_startTime.CallStatic("removeText");
+            }
 
         }
     }
@@ -51,12 +57,16 @@ class Module
     }
     public static void ShowText()
     {
-        AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal");
-        _Plugin_startTime.CallStatic("showText");
+        using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal"))
+        {
+            _Plugin_startTime.CallStatic("showText");
+        }
     }
     public static void ShowNote()
     {
-        AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal");
-        _Plugin_startTime.CallStatic("showNoPay");
+        using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal"))
+        {
+            _Plugin_startTime.CallStatic("showNoPay");
+        }
     }
 }

@@ -9,6 +9,11 @@ public class MissionNotice : Notice
 		ProgressionManager.onMissionIncremented += OnMissionIncremented;
 	}
 
+	private void OnDestroy()
+	{
+		ProgressionManager.onMissionIncremented -= OnMissionIncremented;
+	}
+
 	private void OnMissionIncremented(AchievementData achievementData)
 	{
 		var progression = SingletonMB<ProgressionManager>.instance.GetMissionProgression(achievementData);

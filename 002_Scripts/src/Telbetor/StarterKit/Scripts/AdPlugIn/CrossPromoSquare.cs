@@ -38,6 +38,7 @@ namespace TORDATRA.TelbetorStarterKit
         private void OnDisable()
         {
 	        PopupView.onPopupShow -= OnPopupShow;
+	        PopupView.onPopupClose -= OnPopupClose;
 			Hide();
         }
 

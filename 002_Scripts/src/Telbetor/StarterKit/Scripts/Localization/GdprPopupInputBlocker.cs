@@ -28,6 +28,12 @@ namespace TORDATRA.TelbetorStarterKit
 				BlockInputs();
 			}
 		}
+
+		private void OnDestroy()
+		{
+			TelbetorSdkManager.onShowGdprPopup -= BlockInputs;
+			TelbetorSdkManager.onGdprConsent -= AllowInputs;
+		}
 		
 		private void AllowInputs(bool obj)
 		{

@@ -25,6 +25,16 @@ namespace TORDATRA.TelbetorStarterKit
 				SingletonMB<LocalizationManager>.instance.onLanguageChanged += UpdateText;
 			}
 		}
+
+		protected override void OnDestroy()
+		{
+			if(_isListeningLanguageChange)
+			{
+				SingletonMB<LocalizationManager>.instance.onLanguageChanged -= UpdateText;
+			}
+
+			base.OnDestroy();
+		}
 		
 		protected override void OnEnable()
 		{

@@ -7,6 +7,10 @@ public class AchievementNotice : Notice {
 		ProgressionManager.onAchievementLevelPassed += OnAchievementLevelPassed;
 	}
 
+	private void OnDestroy() {
+		ProgressionManager.onAchievementLevelPassed -= OnAchievementLevelPassed;
+	}
+
 	private void OnAchievementLevelPassed(AchievementData achievementData, int objective) {
 		int progression = ProgressionManager.instance.GetAchievementProgression(achievementData);
 

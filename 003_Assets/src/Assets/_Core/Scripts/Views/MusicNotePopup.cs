@@ -200,6 +200,11 @@ namespace TORDATRA.TelbetorStarterKit
             Physics.autoSimulation = true;
         }
 
+        private void OnDestroy()
+        {
+            GameOverManager.onSaveMePrompted -= base.Open;
+        }
+
         private void OnApplicationQuit()
         {
             Time.timeScale = 1;

@@ -19,6 +19,11 @@ namespace CaldeLin
             AdsManager.instance.onAdsDisabled += Refresh;
         }
 
+        private void OnDestroy()
+        {
+            AdsManager.instance.onAdsDisabled -= Refresh;
+        }
+
         private void OnEnable()
         {
             Refresh();

@@ -14,6 +14,12 @@ public class SGHeader : MonoBehaviour
         SpinnyGunMode.onPlay += OnPlay;
     }
 
+    void OnDestroy()
+    {
+        SpinnyGunMode.onGameOver -= OnGameOver;
+        SpinnyGunMode.onPlay -= OnPlay;
+    }
+
     private void OnPlay()
     {
         if (fadeOutCoroutine == null)

@@ -22,6 +22,11 @@ namespace SpinnyGun
             MainProcess.onModeChanged += MainProcess_onStateChanged;
         }
 
+        void OnDestroy()
+        {
+            MainProcess.onModeChanged -= MainProcess_onStateChanged;
+        }
+
         void MainProcess_onStateChanged(Mode newState, Mode previousState)
         {
             if(newState.id == 0)
