@@ -65,6 +65,13 @@ public class EconomyTests
 		Assert.Equal(3, PlayerPrefs.GetInt("dailyRewardStep"));
 		StartDaysLater(3, 3);
 		Assert.Equal(0, PlayerPrefs.GetInt("dailyRewardStep"));
+		// The game stays open after the claim and is resumed two days later: the streak starts again with a gift.
+		Assert.True(Scene.Click("_mainButton"));
+		DailyGift gift = Host.Get<DailyGift>(PopupView.GetPopup<SGDailyGiftPopup>(), "_dailyGiftData");
+		PlayerPrefs.SetInt("lastSessionDate", Today - 2);
+		gift.RegularUpdateDailyGift();
+		Assert.True(gift.HasReward());
+		Assert.Equal(0, gift.currentStep);
 
 		StartDaysLater(1, 6);
 		SkinData secretGun = SkinManager.instance.GetSkin<SkinData>("SecretGun");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
@@ -199,6 +200,19 @@ public class ProgressionTests
 		Assert.Equal(4, PM.GetAchievementProgression(PM.GetAchievement("ShootEnemyTargets")));
 		Assert.True(PM.GetAchievementSkipped(PM.GetAchievement("ShootBullets"), 1));
 		Assert.Equal(5, PM.GetXP());
+
+		// A start whose data asks for more missions a day than it has leaves the manager uninitialized; its quit keeps the save.
+		string data = Scene.DataDir, copy = Path.Combine(Path.GetTempPath(), "spinnygun-tests", Guid.NewGuid().ToString());
+		Directory.CreateDirectory(copy);
+		foreach (string file in Directory.GetFiles(data)) File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
+		File.WriteAllText(Path.Combine(copy, "Scene.json"), File.ReadAllText(Path.Combine(data, "Scene.json")).Replace("\"MissionsPerDay\": 3", "\"MissionsPerDay\": 99"));
+		Scene.DataDir = copy;
+		try { Restart(); Assert.False(PM.IsInitialized); }
+		finally { Scene.DataDir = data; }
+		Restart();
+		Assert.True(PM.GetMissionClaimed(PM.GetMission("PlayGames")));
+		Assert.Equal(4, PM.GetMissionProgression(PM.GetMission("ShootEnemyTargets")));
+		Assert.Equal(4, PM.GetAchievementProgression(PM.GetAchievement("ShootEnemyTargets")));
 		Assert.Empty(Host.Errors);
 	}
 
@@ -232,6 +246,27 @@ public class ProgressionTests
 		Restart(daysLater: 1);
 		Assert.Equal(1, PM.GetMissionProgression(unfinished));
 		Assert.False(PM.GetMissionClaimed(unfinished));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void A_new_day_keeps_yesterdays_missions_when_too_few_others_are_enabled()
+	{
+		Game.Start();
+		Page<SGMissionPage>();
+		string[] firstDay = PM.GetCachedDailyMissions().Select(m => m.Name).ToArray();
+		foreach (AchievementData m in PM.GetCachedDailyMissions()) PM.SetMissionProgression(m, PM.GetMissionObjective(m));
+		PM.ClaimAllMissions();
+		foreach (AchievementData m in PM.Data.Missions) PM.SetMissionEnable(m.Name, firstDay.Contains(m.Name));
+
+		// The day changes while the game runs.
+		object saved = Host.Get<object>(PM, "_inGameData");
+		Host.Set(saved, "MissionDay", PM.GetDailyMissionID() - 1);
+		Host.Set(PM, "_inGameData", saved);
+		PM.CheckMissionDay();
+		Assert.Equal(firstDay, PM.GetCachedDailyMissions().Select(m => m.Name));
+		Assert.Equal(1, PM.GetMissionLevel(PM.GetMission("PlayGames")));
+		Assert.False(PM.GetMissionClaimed(PM.GetMission("PlayGames")));
 		Assert.Empty(Host.Errors);
 	}
 

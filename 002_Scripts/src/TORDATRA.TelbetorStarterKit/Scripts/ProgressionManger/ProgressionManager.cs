@@ -8,7 +8,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
 {
     public ProgressionData Data;
     [Header("Daily Missions")] public int MissionsPerDay;
-    [SerializeField] private DateTime _originDateTime;
+    [SerializeField] private long _originDateTicks;
 
     private GameData _inGameData;
     private bool[] _isOldMissionSet;
@@ -163,7 +163,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
             var objective = mission.Levels[level].Objective;
 
             if (_inGameData.MissionsDictionary[mission.Name].Claimed ||
-                progression == objective)
+                progression >= objective)
             {
                 return;
             }
@@ -300,7 +300,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
             int progression = _inGameData.MissionsDictionary[mission.Name].Progression;
             var level = _inGameData.MissionsDictionary[mission.Name].Level;
 
-            if (progression == mission.Levels[level].Objective)
+            if (progression >= mission.Levels[level].Objective)
             {
                 _inGameData.MissionsDictionary[mission.Name].Claimed = true;
 
@@ -452,14 +452,14 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
     public int GetDailyMissionID()
     {
         DateTime currentDate = DateTime.Now;
-        return Mathf.Abs((int) (_originDateTime - currentDate).TotalDays);
+        return Mathf.Abs((int) (new DateTime(_originDateTicks) - currentDate).TotalDays);
     }
 
     public TimeSpan GetTimeBeforeNextDailyMission()
     {
         DateTime currentDate = DateTime.Now;
         int daysSinceFirstPlay = GetDailyMissionID();
-        return _originDateTime.AddDays(daysSinceFirstPlay + 1).Subtract(currentDate);
+        return new DateTime(_originDateTicks).AddDays(daysSinceFirstPlay + 1).Subtract(currentDate);
     }
 
 
@@ -515,7 +515,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
 
 
             if (_inGameData.MissionsDictionary[mission.Name].Claimed ||
-                _progression == objective)
+                _progression >= objective)
             {
                 return;
             }
@@ -1076,6 +1076,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
                 if (attempts > 1000)
                 {
                     Debug.LogError("Infinite loop in progression manager : not enough missions defined");
+                    randomNumbers[i] = _previousMissionIndex[i];
                     break;
                 }
             }
@@ -1102,8 +1103,8 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
 
         if (_inGameData.MissionDay != currentMissionDay)
         {
-            ResetMissionsProgression();
             var previousMissions = GetDailyMissions(_inGameData.MissionDay);
+            ResetMissionsProgression();
             for (int i = 0; i < MissionsPerDay; i++)
             {
                 _previousMissionIndex[i] = Array.IndexOf(Data.Missions, previousMissions[i]);
@@ -1258,7 +1259,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
         }
 
         _inGameData.MissionsDictionary.OnBeforeSerialize();
-        string value = JsonUtility.ToJson(gameData);
+        string value = JsonUtility.ToJson(_inGameData);
         PlayerPrefs.SetString(JSONDataKey, value);
     }
 

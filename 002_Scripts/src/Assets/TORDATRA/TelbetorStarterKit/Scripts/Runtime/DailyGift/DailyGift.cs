@@ -171,7 +171,7 @@ namespace TORDATRA.TelbetorStarterKit
                 this.currentStep = 0;
             }
             
-            if (daysSinceLastSession == 1)
+            if (daysSinceLastSession >= 1)
             {
                 // New day, activate the daily gift
                 EnableDailyGift();
