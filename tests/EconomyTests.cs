@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using TORDATRA.TelbetorStarterKit;
@@ -179,6 +180,7 @@ public class EconomyTests
 	public void A_new_install_restores_the_bought_non_consumables()
 	{
 		Game.Start();
+		string data = Scene.DataDir;
 		try
 		{
 			Sdkbox.IAP.AnswerPaidForTests(true);
@@ -189,8 +191,19 @@ public class EconomyTests
 			Host.Run(1f);
 			Assert.True(AdsManager.instance.hasBoughtNoAds);
 			Assert.Empty(Host.Errors);
+
+			// The same with a shop id that differs from the store's id
+			Scene.DataDir = Path.Combine(Path.GetTempPath(), "spinnygun-tests", Guid.NewGuid().ToString());
+			Directory.CreateDirectory(Scene.DataDir);
+			foreach (string file in Directory.GetFiles(data)) File.Copy(file, Path.Combine(Scene.DataDir, Path.GetFileName(file)));
+			File.WriteAllText(Path.Combine(Scene.DataDir, "Shop.json"), File.ReadAllText(Path.Combine(data, "Shop.json"))
+				.Replace("\"shopId\": \"remove_ads\"", "\"shopId\": \"no_ads\"").Replace("\"shopItemId\": \"remove_ads\"", "\"shopItemId\": \"no_ads\""));
+			Game.Start();
+			Host.Run(1f);
+			Assert.True(AdsManager.instance.hasBoughtNoAds);
+			Assert.Empty(Host.Errors);
 		}
-		finally { ForgetStorePurchases(); }
+		finally { ForgetStorePurchases(); Scene.DataDir = data; }
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Heyzap;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
@@ -36,6 +37,16 @@ public class ServicesTests
 		Assert.True(rewarded);
 		Assert.True(Ads.ShowRewardedVideo(success => rewarded = !success)); // the answer came back: the next one is not refused
 		Assert.False(rewarded);
+
+		var listener = (AdDisplayListener)typeof(HZIncentivizedAd).GetField("_listener", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		HZIncentivizedAd.SetDisplayListener((state, tag) => { if (state == "show") listener("failed", tag); }); // the network fails to show it
+		rewarded = null;
+		Assert.True(Ads.ShowRewardedVideo(success => rewarded = success));
+		Assert.False(rewarded);
+		Assert.Equal(1f, AudioListener.volume);
+		HZIncentivizedAd.SetDisplayListener(listener);
+		Ads.FetchRewardedVideo();
+		Assert.True(Ads.ShowRewardedVideo()); // nor after a failure
 
 		PlayToGameOver();
 		Assert.Equal(1, HZBannerAd.shownCount);
@@ -86,6 +97,17 @@ public class ServicesTests
 		Assert.False(TelbetorSdkManager.isGdprCountry);
 		Host.SendMessage("TelbetorPromo", "isGdpr", "false");
 		Assert.False(HeyzapAds.gdprConsent);
+
+		// A first launch in a GDPR country asks the country, then the player's consent
+		PlayerPrefs.DeleteKey("gdpr_country");
+		PlayerPrefs.DeleteKey("gdpr_consent");
+		TelbetorPromo.countryGdpr = true;
+		typeof(TelbetorSdkManager).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(TelbetorSdkManager.instance, null);
+		Assert.True(TelbetorSdkManager.isGdprCountry);
+		Assert.True(TelbetorSdkManager.instance.isShowingGdprPopup);
+		Host.SendMessage("TelbetorPromo", "isGdpr", "true");
+		Assert.False(TelbetorSdkManager.instance.isShowingGdprPopup);
+		Assert.True(HeyzapAds.gdprConsent);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -146,16 +168,21 @@ public class ServicesTests
 	public void Share_sends_the_score_and_social_buttons_open_the_pages_and_unlock_the_gun()
 	{
 		Game.Start();
+		ViralityManager.instance.CaptureScreenshot();
 		Assert.True(Scene.Click("Share"));
 		Assert.Equal(1, PlayerPrefs.GetInt("VIRALITY_Share"));
 		Assert.Contains(AndroidJavaObject.calls, c => c.Contains("I scored 0 points in Spinny Gun!"));
 		Assert.Contains("android.content.Intent.setAction(android.intent.action.SEND)", AndroidJavaObject.calls);
+		Assert.Contains("androidx.core.content.FileProvider.getUriForFile(com.unity3d.player.UnityPlayer.currentActivity,com.telbetor.spinnygun.fileprovider,java.io.File)", AndroidJavaObject.calls);
+		Assert.DoesNotContain(AndroidJavaObject.calls, c => c.Contains("file://")); // a content:// URI: a file:// one throws on current Android
+		File.Delete(Path.Combine(Application.persistentDataPath, "spinnygun.png"));
 
 		Assert.True(Scene.Click("Settings"));
 		Assert.True(Scene.Click("Facebook"));
 		Assert.Equal(new[] { "https://www.facebook.com/telbetor" }, Host.OpenedUrls);
 
 		var social = Game.Find<SGSocialItemView>();
+		social.data.pool = string.Empty; // a social gun in no gacha pool
 		Assert.True(Scene.Click("SGSocialItemView/_button"));
 		Assert.Contains("https://www.instagram.com/telbetor", Host.OpenedUrls);
 		Assert.False(social.data.isUnlocked);

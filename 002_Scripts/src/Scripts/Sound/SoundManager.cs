@@ -92,6 +92,7 @@ namespace TORDATRA.TelbetorStarterKit
 			_sfxSource.pitch = randomPitch ? Random.Range(1f - _randomPitchRange, 1f + _randomPitchRange) : 1f;
 			if (oneShot && !loop)
 			{
+				_sfxSource.volume = 1f;
 				_sfxSource.PlayOneShot(clip, volume);
 			}
 			else

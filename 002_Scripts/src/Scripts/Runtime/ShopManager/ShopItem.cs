@@ -47,7 +47,7 @@ namespace TORDATRA.TelbetorStarterKit
 		}
 		public string GetDefaultPrice()
 		{
-			return defaultPriceValue.ToString("C");
+			return defaultPriceValue.ToString("C", System.Globalization.CultureInfo.GetCultureInfo("en-US"));
 		}
 		public string GetPriceString()
 		{

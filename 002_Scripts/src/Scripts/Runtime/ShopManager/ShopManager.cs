@@ -43,12 +43,13 @@ namespace TORDATRA.TelbetorStarterKit
         }
         private void OnRestored(string id)
         {
-            if (!_itemMap.ContainsKey(id))
+            var item = System.Array.Find(_items, i => i.iapId.Equals(id));
+            if (item == null)
             {
                 return;
             }
 
-            _itemMap[id].Restore();
+            item.Restore();
             CheckSubscription(id);
         }
         private void CheckSubscriptions()

@@ -66,15 +66,20 @@ namespace TORDATRA.TelbetorStarterKit
                 + " https://play.google.com/store/apps/details?id=" + Application.identifier;
             string screenshotPath = Path.Combine(Application.persistentDataPath, _screenshotName);
 
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
             AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent");
             intent.Call<AndroidJavaObject>("setAction", "android.intent.action.SEND");
             intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.TEXT", text);
             if (File.Exists(screenshotPath))
             {
-                AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
-                AndroidJavaObject screenshotUri = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + screenshotPath);
+                // A file:// URI throws FileUriExposedException from Android 7: share a content:// URI of the app's FileProvider
+                AndroidJavaObject screenshotFile = new AndroidJavaObject("java.io.File", screenshotPath);
+                AndroidJavaClass fileProviderClass = new AndroidJavaClass("androidx.core.content.FileProvider");
+                AndroidJavaObject screenshotUri = fileProviderClass.CallStatic<AndroidJavaObject>("getUriForFile", activity, Application.identifier + ".fileprovider", screenshotFile);
                 intent.Call<AndroidJavaObject>("putExtra", "android.intent.extra.STREAM", screenshotUri);
+                intent.Call<AndroidJavaObject>("addFlags", 1); // FLAG_GRANT_READ_URI_PERMISSION
                 intent.Call<AndroidJavaObject>("setType", "image/png");
             }
             else
@@ -82,8 +87,6 @@ namespace TORDATRA.TelbetorStarterKit
                 intent.Call<AndroidJavaObject>("setType", "text/plain");
             }
 
-            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             AndroidJavaObject chooser = intentClass.CallStatic<AndroidJavaObject>("createChooser", intent, "Share");
             activity.Call("startActivity", chooser);
         }

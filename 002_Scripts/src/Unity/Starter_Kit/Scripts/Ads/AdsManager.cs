@@ -220,7 +220,7 @@ namespace TORDATRA.TelbetorStarterKit
 		void RewardedVideoCallbacks(string adState, string adTag)
 		{
 			bool success = false;
-			if ((success = adState.Equals("incentivized_result_complete")) || adState.Equals("incentivized_result_incomplete")) { // complete or incomplete
+			if ((success = adState.Equals("incentivized_result_complete")) || adState.Equals("incentivized_result_incomplete") || adState.Equals("failed")) { // complete, incomplete or failed to show
 				SingletonMB<SoundManager>.instance.SetGlobalVolume(1f);
 
 				FetchRewardedVideo ();

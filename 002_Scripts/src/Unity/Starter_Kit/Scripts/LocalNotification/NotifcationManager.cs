@@ -88,7 +88,7 @@ public static class NotificationManager
                 new object[]
                 {
                     id, // identifier
-                    "Group", // channel id
+                    channel, // channel id
                     title, // title
                     message, // description / message
                     delayMs,
@@ -98,13 +98,14 @@ public static class NotificationManager
                     true, // show stopwatch instead of chronometer
                     string.Empty, // image url
                     message, // ticker
-                    true, // sound
-                    VIBRATION_PATTERN, // vibration milliseconds
-                    true, // set light
-                    string.Empty, // sound name
-                    string.Empty, // big icon name
+                    sound, // sound
+                    vibrate ? VIBRATION_PATTERN : new long[0], // vibration milliseconds
+                    lights, // set light
+                    soundName ?? string.Empty, // sound name
+                    bigIcon, // big icon name
                     string.Empty // class name
                 });
+            notifClass.Dispose();
         }
         return id;
     }
@@ -119,7 +120,7 @@ public static class NotificationManager
 	        return -1;
 	    }
         SendNotification(notificationParams.Id, (long)notificationParams.Delay.TotalMilliseconds, notificationParams.Title, notificationParams.Message,
-            notificationParams.SmallIconColor, SOUND, VIBRATE, LIGHT, "anp_icon", null, "default");
+            notificationParams.SmallIconColor, notificationParams.Sound, notificationParams.Vibrate, notificationParams.Light, notificationParams.LargeIcon, null, "default");
 		return notificationParams.Id;
 	}
 
@@ -129,6 +130,7 @@ public static class NotificationManager
         if (notifClass != null)
         {
             notifClass.CallStatic("CancelLocalNotifications");
+            notifClass.Dispose();
         }
 	}
 

@@ -36,7 +36,7 @@ namespace TORDATRA.TelbetorStarterKit {
 		protected IEnumerator DelayedUnlock() {
 			yield return new WaitForSecondsRealtime(2f);
 
-			SingletonMB<SkinManager>.instance.UnlockSkin(_data, false);
+			SingletonMB<SkinManager>.instance.UnlockSkin(_data, true);
 			SingletonMB<SkinManager>.instance.SetSelectedSkin(data);
 		}
 	}

@@ -196,7 +196,13 @@ namespace TORDATRA.TelbetorStarterKit
         {
             GetLockedSkins(cachedGachaSkins, unlockedSkin.pool);
             cachedGachaSkins.Add(unlockedSkin);
-            cachedGachaSkins.Sort((s1, s2) => UnityEngine.Random.Range(-1, 2));
+            for (int i = cachedGachaSkins.Count - 1; i > 0; i--)
+            {
+                int j = UnityEngine.Random.Range(0, i + 1);
+                SkinData swap = cachedGachaSkins[i];
+                cachedGachaSkins[i] = cachedGachaSkins[j];
+                cachedGachaSkins[j] = swap;
+            }
 
             // Get the index of the skin that will be unlocked
             int unlockIndex = 0;
@@ -233,8 +239,11 @@ namespace TORDATRA.TelbetorStarterKit
                 return;
             }
 
-            SkinPool sp = _skinPoolMap[skin.pool];
-            sp.UnlockSkin(skin);
+            if (!string.IsNullOrEmpty(skin.pool))
+            {
+                SkinPool sp = _skinPoolMap[skin.pool];
+                sp.UnlockSkin(skin);
+            }
 
             SetSkinUnlocked(skin);
 
@@ -253,8 +262,11 @@ namespace TORDATRA.TelbetorStarterKit
                 return;
             }
 
-            SkinPool sp = _skinPoolMap[skin.pool];
-            sp.LockSkin(skin);
+            if (!string.IsNullOrEmpty(skin.pool))
+            {
+                SkinPool sp = _skinPoolMap[skin.pool];
+                sp.LockSkin(skin);
+            }
 
             SetSkinLocked(skin);
             if (GetSelectedSkin(skin.category) == skin)
@@ -342,8 +354,11 @@ namespace TORDATRA.TelbetorStarterKit
         {
             foreach (SkinData sd in _usedSkins)
             {
-                SkinPool sp = _skinPoolMap[sd.pool];
-                sp.UnlockSkin(sd);
+                if (!string.IsNullOrEmpty(sd.pool))
+                {
+                    SkinPool sp = _skinPoolMap[sd.pool];
+                    sp.UnlockSkin(sd);
+                }
                 SetSkinUnlocked(sd);
                 InvokeSkinUnlockedEvent(sd, false);
             }

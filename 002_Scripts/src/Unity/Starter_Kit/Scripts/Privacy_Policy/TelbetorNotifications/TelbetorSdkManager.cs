@@ -33,13 +33,6 @@ namespace TORDATRA.TelbetorStarterKit
 
         void Start()
         {
-            if (!PlayerPrefs.HasKey(GDPR_COUNTRY_KEY) || !PlayerPrefs.HasKey(GDPR_CONSENT_KEY))
-            {
-                PlayerPrefs.SetInt(GDPR_COUNTRY_KEY, 0);
-                PlayerPrefs.SetInt(GDPR_CONSENT_KEY, 1);
-                PlayerPrefs.Save();
-            }
-
             bool adsDisabled = AdsManager.instance.IsAdsDisabled();
 
 			if (!PlayerPrefs.HasKey(GDPR_COUNTRY_KEY) || !PlayerPrefs.HasKey(GDPR_CONSENT_KEY))
