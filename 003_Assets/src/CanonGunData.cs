@@ -20,6 +20,10 @@ public class CanonGunData : GunData {
 		SGPremiumSkinTestPopup.onClose -= OnClosePopup;
 	}
 
+	void OnDisable() {
+		_isFiring = false;
+	}
+
 	public override Sprite GetSprite() {
 		return _completeGunSprite;
 	}

@@ -21,7 +21,8 @@ public class SafeAreaAdapter : MonoBehaviour {
 
 	private void Awake() {
 		_viewport = transform as RectTransform;
-		_scaler = GetComponent<CanvasScaler>() ?? GetComponentInParent<CanvasScaler>();
+		_scaler = GetComponent<CanvasScaler>();
+		if (_scaler == null) _scaler = GetComponentInParent<CanvasScaler>();
 
 		StartCoroutine(InitialSafeAreaCheck());
 	}

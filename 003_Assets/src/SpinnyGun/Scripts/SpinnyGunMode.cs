@@ -531,7 +531,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
                     if(overridingPool.stageOverrided == actualBossCount && overridingPool.numberGameOverBeforeOverriding <= numberOfGameOvers)
                     {
                         int numRand = UnityEngine.Random.Range(0, 100);
-                        if(numRand <= overridingPool.percentage)
+                        if(numRand < overridingPool.percentage)
                         { //Selected
                             availableBossPoolOverriding.Add( curBossPool );
                         }

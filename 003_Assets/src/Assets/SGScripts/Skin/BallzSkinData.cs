@@ -154,12 +154,13 @@ public class BallzSkinData : SkinData
         }
         if(Attachments != null && Attachments.Length > 0)
         {
+            s_Attachments = new GameObject[Attachments.Length];
             for(int i = 0; i < Attachments.Length; ++i)
             {
                 var go = GameObject.Instantiate(Attachments[i], renderer.transform, false);
                 go.transform.localPosition = new Vector3(0, 0, 0);
+                s_Attachments[i] = go;
             }
-            s_Attachments = Attachments;
         }
 
         ApplyToDeathParticle(s_DeathParticle);

@@ -158,7 +158,7 @@ public class ScoreView: View
     public void ResetScorePosition()
     {
         _scoreText.rectTransform.anchoredPosition = _initialPosition;
-        _scoreText.color = Color.white;
+        _scoreText.color = _initialColor;
         _textToMove.gameObject.SetActive(true);
     }
 

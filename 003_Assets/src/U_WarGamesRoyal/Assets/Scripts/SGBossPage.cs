@@ -249,7 +249,7 @@ namespace TORDATRA.TelbetorStarterKit
                 BossRarityContainer firstRarity = null;
                 foreach (var container in _bossContainers)
                 {
-                    if (firstRarity == null)
+                    if (firstRarity == null || firstRarity._bossContainer.transform.childCount == 0)
                     {
                         firstRarity = container;
                     }

@@ -81,6 +81,8 @@ namespace TORDATRA.TelbetorStarterKit
 		
 		private void SkinSelectionCallback(SkinData selectedSkin, string skinCategory)
 		{
+			if (skinCategory != _category)
+				return;
 			foreach (var skinItem in _skinItems) 
 			{
 				if (skinItem.data == selectedSkin)
@@ -121,6 +123,8 @@ namespace TORDATRA.TelbetorStarterKit
 				return 0f;
 			float distanceFromContentOrigin = Mathf.Abs(scrollrect.content.transform.InverseTransformPoint(itemToCenter.position).y);
 			float maxScrollableDistanceFromContentOrigin = scrollrect.content.rect.height - scrollrect.viewport.rect.height;
+			if (maxScrollableDistanceFromContentOrigin <= 0f)
+				return 1f;
 			float normalizedPosition = (maxScrollableDistanceFromContentOrigin - distanceFromContentOrigin + scrollrect.viewport.rect.height / 2) / maxScrollableDistanceFromContentOrigin;
 			normalizedPosition = Mathf.Clamp01 (normalizedPosition);
 			return normalizedPosition;

@@ -75,6 +75,7 @@ public class AchievementView : View
             bool isClaimed = isAchieved && Random.Range(0, 2) != 0;
 
             block.Set("Do 5 turns", currentAmount, 5, isClaimed);
+            block.transform.SetParent(_inProgressContainer);
 
             if (isClaimed)
             {
