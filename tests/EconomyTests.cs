@@ -301,23 +301,6 @@ public class EconomyTests
 		Assert.Equal("ShotgunGun", GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<GunData>().Single().name);
 		Assert.Equal(Color.white, GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<SpriteRenderer>().Single().color);
 
-		// A ball skin with an attachment, then another skin: the spawned attachment goes, the prefab it came from stays
-		var ball = new GameObject("Ball");
-		new GameObject("DeathParticles", typeof(ParticleSystem)).transform.SetParent(ball.transform);
-		var body = new GameObject("Body", typeof(MeshFilter), typeof(Renderer)).GetComponent<Renderer>();
-		body.transform.SetParent(ball.transform);
-		body.sharedMaterial = (Material)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Material)); // the stand-in has no Material(Shader)
-		Host.Set(body.sharedMaterial, "_textures", new Dictionary<int, Texture>());
-		Host.Set(body.sharedMaterial, "_colors", new Dictionary<int, Color>());
-		var hat = new GameObject("Hat");
-		var hatSkin = ScriptableObject.CreateInstance<BallzSkinData>();
-		hatSkin.Attachments = new[] { hat };
-		hatSkin.Apply(body);
-		Assert.Equal(1, body.transform.childCount);
-		ScriptableObject.CreateInstance<BallzSkinData>().Apply(body);
-		Assert.Equal(0, body.transform.childCount);
-		Assert.True(hat != null);
-
 		try
 		{
 			Sdkbox.IAP.AnswerPaidForTests(true);

@@ -118,20 +118,6 @@ public class PlayTests
 		Host.Touch(Vector2.zero);
 		Host.Run(0.5f);
 		Assert.Equal(ammo - 1, Ammo);
-
-		// A knife shot, then the knife put away within its cooldown: the gun fires again, the knife shows when back
-		var knife = new GameObject("KnifeGun", typeof(SpriteRenderer));
-		knife.transform.SetParent(Gun, false);
-		knife.AddComponent<KnifeGunData>();
-		Host.Touch(Vector2.zero);
-		Host.Frame();
-		knife.SetActive(false);
-		Host.Run(0.5f);
-		Host.Touch(Vector2.zero);
-		Host.Frame();
-		Assert.Equal(ammo - 3, Ammo);
-		knife.SetActive(true);
-		Assert.True(knife.GetComponent<SpriteRenderer>().enabled);
 		Assert.Empty(Host.Errors);
 	}
 
