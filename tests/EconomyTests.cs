@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using TORDATRA.TelbetorStarterKit;
@@ -200,10 +199,7 @@ public class EconomyTests
 			Assert.Empty(Host.Errors);
 
 			// The same with a shop id that differs from the store's id
-			Scene.DataDir = Path.Combine(Path.GetTempPath(), "spinnygun-tests", Guid.NewGuid().ToString());
-			Directory.CreateDirectory(Scene.DataDir);
-			foreach (string file in Directory.GetFiles(data)) File.Copy(file, Path.Combine(Scene.DataDir, Path.GetFileName(file)));
-			File.WriteAllText(Path.Combine(Scene.DataDir, "Shop.json"), File.ReadAllText(Path.Combine(data, "Shop.json"))
+			Scene.DataDir = Game.DataWith("Shop.json", shop => shop
 				.Replace("\"shopId\": \"remove_ads\"", "\"shopId\": \"no_ads\"").Replace("\"shopItemId\": \"remove_ads\"", "\"shopItemId\": \"no_ads\""));
 			Game.Start();
 			Host.Run(1f);

@@ -40,4 +40,14 @@ public static class Game
 	}
 
 	public static T Find<T>() where T : Component => UnityEngine.Object.FindObjectOfType<T>();
+
+	// A copy of the shipped data folder with one file's text changed: a start from it has other settings.
+	public static string DataWith(string file, Func<string, string> change)
+	{
+		string copy = Path.Combine(Path.GetTempPath(), "spinnygun-tests", Guid.NewGuid().ToString());
+		Directory.CreateDirectory(copy);
+		foreach (string data in Directory.GetFiles(Scene.DataDir)) File.Copy(data, Path.Combine(copy, Path.GetFileName(data)));
+		File.WriteAllText(Path.Combine(copy, file), change(File.ReadAllText(Path.Combine(Scene.DataDir, file))));
+		return copy;
+	}
 }

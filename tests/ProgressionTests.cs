@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
@@ -202,11 +201,8 @@ public class ProgressionTests
 		Assert.Equal(5, PM.GetXP());
 
 		// A start whose data asks for more missions a day than it has leaves the manager uninitialized; its quit keeps the save.
-		string data = Scene.DataDir, copy = Path.Combine(Path.GetTempPath(), "spinnygun-tests", Guid.NewGuid().ToString());
-		Directory.CreateDirectory(copy);
-		foreach (string file in Directory.GetFiles(data)) File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
-		File.WriteAllText(Path.Combine(copy, "Scene.json"), File.ReadAllText(Path.Combine(data, "Scene.json")).Replace("\"MissionsPerDay\": 3", "\"MissionsPerDay\": 99"));
-		Scene.DataDir = copy;
+		string data = Scene.DataDir;
+		Scene.DataDir = Game.DataWith("Scene.json", scene => scene.Replace("\"MissionsPerDay\": 3", "\"MissionsPerDay\": 99"));
 		try { Restart(); Assert.False(PM.IsInitialized); }
 		finally { Scene.DataDir = data; }
 		Restart();
