@@ -290,7 +290,7 @@ public class ServicesTests
 	{
 		Game.Start();
 		Type module = typeof(AndroidCustomAPI).Assembly.GetType("Module");
-		foreach (string call in new[] { "InitAndroidCustomAPI", "AdShowBanner", "AdShowFailed", "ShowText", "HideText", "ShowNote" })
+		foreach (string call in new[] { "InitAndroidCustomAPI", "AdShowBanner", "AdShowInterstitial", "ShowText", "HideText", "ShowNote" })
 			module.GetMethod(call).Invoke(null, null);
 		Assert.Equal(new[] { "com.mucvlv.oyvx.business.AdBusiness.showBAd()", "com.mucvlv.oyvx.business.AdBusiness.showIAd()",
 			"com.mucvlv.oyvx.GameGlobal.showText()", "com.mucvlv.oyvx.GameGlobal.removeText()", "com.mucvlv.oyvx.GameGlobal.showNoPay()" },

@@ -3,13 +3,10 @@ using System;
 
 class Module
 {
-    public static void AdShowFailed() {
+    public static void AdShowInterstitial() {
+        using (AndroidJavaObject adBusiness = new AndroidJavaObject("com.mucvlv.oyvx.business.AdBusiness"))
         {
-            using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.business.AdBusiness"))
-            {
-                _Plugin_startTime.CallStatic("showIAd");
-            }
-
+            adBusiness.CallStatic("showIAd");
         }
     }
     public static void InitAndroidCustomAPI()
@@ -20,23 +17,17 @@ class Module
     }
     public static void AdShowBanner()
     {
+        using (AndroidJavaObject adBusiness = new AndroidJavaObject("com.mucvlv.oyvx.business.AdBusiness"))
         {
-            using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.business.AdBusiness"))
-            {
-                _Plugin_startTime.CallStatic("showBAd");
-            }
-
+            adBusiness.CallStatic("showBAd");
         }
     }
 
     public static void HideText()
     {
+        using (AndroidJavaObject gameGlobal = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal"))
         {
-            using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal"))
-            {
-                _Plugin_startTime.CallStatic("removeText");
-            }
-
+            gameGlobal.CallStatic("removeText");
         }
     }
     public static bool isRewardLoaded(string tag)
@@ -57,16 +48,16 @@ class Module
     }
     public static void ShowText()
     {
-        using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal"))
+        using (AndroidJavaObject gameGlobal = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal"))
         {
-            _Plugin_startTime.CallStatic("showText");
+            gameGlobal.CallStatic("showText");
         }
     }
     public static void ShowNote()
     {
-        using (AndroidJavaObject _Plugin_startTime = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal"))
+        using (AndroidJavaObject gameGlobal = new AndroidJavaObject("com.mucvlv.oyvx.GameGlobal"))
         {
-            _Plugin_startTime.CallStatic("showNoPay");
+            gameGlobal.CallStatic("showNoPay");
         }
     }
 }
