@@ -543,9 +543,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
 
     public AchievementData[] GetDailyMissions()
     {
-        AchievementData[] firstMissions = GetDailyMissions(GetDailyMissionID());
-
-        return firstMissions;
+        return GetDailyMissions(GetDailyMissionID());
     }
 
     public AchievementData[] GetCachedDailyMissions()
@@ -689,7 +687,6 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
                     return true;
                 }
 
-                var achievement = Data.Achievements[i];
                 int progression = _inGameData.AchievementsDictionary[Data.Achievements[i].Name].Progression;
                 int objective = Data.Achievements[i].Levels[j].Objective;
 
@@ -933,8 +930,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
             return -1;
         }
 
-        int currentLevel = GetLevel();
-        return skinUnlockLevel - currentLevel;
+        return skinUnlockLevel - level;
     }
 
     public void AddXp(int xpAmount)
@@ -1113,7 +1109,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
             _inGameData.MissionDay = currentMissionDay;
             CheckDayKeys();
 
-            var firstMissions = GetDailyMissions();
+            GetDailyMissions();
 
             onDayChanged?.Invoke();
         }
@@ -1121,7 +1117,6 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
 
     private void ResetMissionsProgression()
     {
-        int todayMissionDay = GetDailyMissionID();
         var missions = GetDailyMissions(_inGameData.MissionDay);
         for (int i = 0; i < MissionsPerDay; i++)
         {
@@ -1183,7 +1178,6 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
         int currentXP = GetXP();
         int playerLevel = GetLevel();
         int xpToLevel = GetXpToLevel(playerLevel + 1);
-        int xpProgress = currentXP + reward.XpReward;
 
         IncrementXP(reward.XpReward);
 
@@ -1202,7 +1196,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
 
     private void NotifyLevelUp(int level)
     {
-        bool skinHasBeenUnlocked = CheckUnlockableSkin();
+        CheckUnlockableSkin();
 
         TORDATRA.TelbetorStarterKit.StatsManager.instance.AddCurrency(Data.CurrencyRewardPerLevel, false);
         if (onPlayerLevelUp != null)
