@@ -38,7 +38,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
         }
     }
 
-    public int DebugOffsetKey()
+    public int DebugOffset()
     {
         return PlayerPrefs.GetInt(debugOffsetKey, 0);
     }
@@ -879,7 +879,7 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
 
     public int GetXpToLevel(int level) //Retourne le total des xp qu'il faut avoir pour accéder au niveau
     {
-        int i = 0;
+        int totalXp = 0;
         if (level > Data.PlayerLevels.Length)
         {
             return int.MaxValue;
@@ -892,10 +892,10 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
                 break;
             }
 
-            i += Data.PlayerLevels[levelIndex].XP;
+            totalXp += Data.PlayerLevels[levelIndex].XP;
         }
 
-        return i;
+        return totalXp;
     }
 
     public TORDATRA.TelbetorStarterKit.SkinData GetNextUnlockableSkin()
@@ -986,22 +986,22 @@ public sealed class ProgressionManager : TORDATRA.TelbetorStarterKit.SingletonMB
     {
         AchievementData[] firstMissions = new AchievementData[MissionsPerDay];
 
-        int i2 = 0;
+        int firstMissionCount = 0;
         for (int i = 0; i < Data.Missions.Length; i++)
         {
             if (Data.Missions[i].FirstDayMission)
             {
-                firstMissions[i2] = Data.Missions[i];
-                i2++;
+                firstMissions[firstMissionCount] = Data.Missions[i];
+                firstMissionCount++;
             }
 
-            if (i2 >= MissionsPerDay)
+            if (firstMissionCount >= MissionsPerDay)
             {
                 break;
             }
         }
 
-        if (i2 < MissionsPerDay) //Au cas ou il n'y a pas le bon nombre de missions de première journée
+        if (firstMissionCount < MissionsPerDay) //Au cas ou il n'y a pas le bon nombre de missions de première journée
         {
             Debug.LogError("Not enough first day missions !");
             for (int i = 0; i < MissionsPerDay; i++)
