@@ -39,8 +39,8 @@ public class MissionNotice : Notice
 			localizationKey = achievementData.Description;
 		}
 			
-		var key = SingletonMB<LocalizationManager>.instance.GetLocalizedString(localizationKey);
-		string message = string.Format(key, objective);
+		var descriptionFormat = SingletonMB<LocalizationManager>.instance.GetLocalizedString(localizationKey);
+		string message = string.Format(descriptionFormat, objective);
 		var notice = string.Format("{0}\n{1}", SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushChallenges_NotificationComplete), message);
 		
 		_noticeView.EnqueueNotice(notice, this);

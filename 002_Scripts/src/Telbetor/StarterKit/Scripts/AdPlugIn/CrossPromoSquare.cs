@@ -60,10 +60,10 @@ namespace TORDATRA.TelbetorStarterKit
 	        if (_isShowingSquare)
 	        {
 		        _isShowingSquare = false;
-		        var statsManager = SingletonMB<TelbetorSdkManager>.instance;
-				if (statsManager != null)
+		        var sdkManager = SingletonMB<TelbetorSdkManager>.instance;
+				if (sdkManager != null)
 				{
-					statsManager.HideSquare();
+					sdkManager.HideSquare();
 				}
 	        }
         }
