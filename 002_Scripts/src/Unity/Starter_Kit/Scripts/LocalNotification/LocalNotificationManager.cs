@@ -17,7 +17,7 @@ namespace TORDATRA.TelbetorStarterKit
 			List<int> forbiddenIDs = new List<int>();
 
 			CancelNotifications();
-			int value = SingletonMB<ProgressionManager>.instance.GetNotClaimedMissionsNumber();
+			int notClaimedMissionCount = SingletonMB<ProgressionManager>.instance.GetNotClaimedMissionsNumber();
 			System.TimeSpan remainingTimeDaily = SingletonMB<ProgressionManager>.instance.GetTimeBeforeNextDailyMission();
 
 

@@ -113,9 +113,7 @@ public static class NotificationManager
 
 	public static int SendCustom(NotificationParams notificationParams)
 	{
-        NotificationParams notifParam = notificationParams;
-	    var delay = (long) notifParam.Delay.TotalMilliseconds;
-	    if (notifParam.Delay.TotalMinutes <= 0.0)
+	    if (notificationParams.Delay.TotalMinutes <= 0.0)
 	    {
 	        return -1;
 	    }
