@@ -53,8 +53,7 @@ namespace TORDATRA.TelbetorStarterKit
             }
             	
             _prevLanguage = language;
-            var localizedText = SingletonMB<LocalizationManager>.instance.GetLocalizedString(this._localizationId);
-            this.text = localizedText;
+            this.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(this._localizationId);
 		}
 		#endregion
 
