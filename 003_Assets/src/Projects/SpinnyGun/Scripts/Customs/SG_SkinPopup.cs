@@ -38,8 +38,8 @@ public class SGSkinPopup : Popup
     {
         SetUIElementsActive(true, true, true, false);
         Canvas.ForceUpdateCanvases();
-        _titleTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1028);
-        _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1029);
+        _titleTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.SkinPopup_Title);
+        _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.SkinPopup_Button);
 
         _image.transform.parent.gameObject.SetActive(true);
 

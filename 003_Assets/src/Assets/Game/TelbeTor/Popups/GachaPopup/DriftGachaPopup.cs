@@ -31,8 +31,8 @@ public class DriftGachaPopup : GachaPopup
         _mainButton.interactable = false;
         _contentTextUI.text = string.Empty;
         _contentTextUI.canvasRenderer.SetAlpha(0f);
-        _titleTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1028);
-        _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1029);
+        _titleTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.SkinPopup_Title);
+        _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.SkinPopup_Button);
         yield return new WaitForSecondsRealtime(0.15f);
         _image.color = Color.white;
         SoundManager soundMgr = SingletonMB<SoundManager>.instance;
@@ -61,16 +61,16 @@ public class DriftGachaPopup : GachaPopup
             switch (rarity)
             {
                 case SkinRarity.Rare:
-                    content = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1016);
+                    content = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.Rarity_Rare);
                     break;
                 case SkinRarity.Epic:
-                    content = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1017);
+                    content = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.Rarity_Epic);
                     break;
                 case SkinRarity.Legendary:
-                    content = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1018);
+                    content = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.Rarity_Legendary);
                     break;
                 default:
-                    content = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1015);
+                    content = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.Rarity_Common);
                     break;
             }
 
