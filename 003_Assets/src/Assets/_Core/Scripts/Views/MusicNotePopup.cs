@@ -76,12 +76,12 @@ namespace TORDATRA.TelbetorStarterKit
 
             int index = 0;
 
-            foreach (var button in _bullets)
+            foreach (var bullet in _bullets)
             {
-                _physicalizedBullets[index].SetParent(button);
+                _physicalizedBullets[index].SetParent(bullet);
                 index++;
 
-                var rb = button.GetComponentInChildren<Rigidbody>();
+                var rb = bullet.GetComponentInChildren<Rigidbody>();
                 rb.velocity = Vector3.zero;
                 rb.angularVelocity = Vector3.zero;
                 rb.useGravity = false;
