@@ -52,7 +52,7 @@ namespace SpinnyGun
         public bool shouldLerpColorAmmo;
         public Animator animNoMoreAmmoBar;
         public float valueAnimNoMoreAmmoBar = 0.2f;
-        private bool activated;
+        private bool ammoLowShown;
 
         protected override void OnInitialize()
         {
@@ -426,10 +426,10 @@ namespace SpinnyGun
 
             if (animNoMoreAmmoBar != null && animNoMoreAmmoBar.isActiveAndEnabled)
             {
-                bool autoAimActivated = value <= valueAnimNoMoreAmmoBar;
-                if (autoAimActivated != activated)
+                bool ammoLow = value <= valueAnimNoMoreAmmoBar;
+                if (ammoLow != ammoLowShown)
                 {
-                    if (autoAimActivated)
+                    if (ammoLow)
                     {
                         animNoMoreAmmoBar.SetTrigger("End");
                     }
@@ -437,7 +437,7 @@ namespace SpinnyGun
                     {
                         animNoMoreAmmoBar.SetTrigger("Normal");
                     }
-                    activated = autoAimActivated;
+                    ammoLowShown = ammoLow;
                 }
             }
         }
