@@ -92,7 +92,7 @@ public class SGBossView : View
 		_lastLifeIndex--;
 	}
 
-	void SpinnyGunMode_onGameOver(bool a)
+	void SpinnyGunMode_onGameOver(bool isNewBestScore)
 	{
 		_bossFlag = false;
 		_isGameOver = true;
@@ -244,10 +244,10 @@ public class SGBossView : View
 		_gunCamera.enabled = false;
 
 		yield return new WaitForSeconds(1.1f);
-        int bossReward = BossManager.instance.GetXpReward(_lastBossRarity);
-		ProgressionManager.instance.AddXp(bossReward);//AddXp changes the value _xpBar GetXP function returns.
+        int xpReward = BossManager.instance.GetXpReward(_lastBossRarity);
+		ProgressionManager.instance.AddXp(xpReward);//AddXp changes the value _xpBar GetXP function returns.
         StartCoroutine(_xpBar.XpIncrementedCoroutine(_xpAnimationDuration, ProgressionManager.instance.GetXP()));
-        _xpAnimation.SpawnAndMove(bossReward, bossDefeat.transform.position, false);
+        _xpAnimation.SpawnAndMove(xpReward, bossDefeat.transform.position, false);
         SoundManager.instance.PlaySfx("BossVictorySound");
         while(_xpBar.isXpincrementedCoroutineActive())
         {
