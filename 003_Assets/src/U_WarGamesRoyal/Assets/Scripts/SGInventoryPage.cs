@@ -118,10 +118,7 @@ public sealed class SGInventoryPage : InventoryPage
             {
                 if (data is IRarityClassifiable && ((IRarityClassifiable)data).GetRarity() != container.rarity) { continue; }
 
-                SkinItemView itemScript = null;
-                {
-                    itemScript = Instantiate(_skinItemPrefab);
-                }
+                SkinItemView itemScript = Instantiate(_skinItemPrefab);
                 itemScript.transform.SetParent(container.parent, false);
                 if (SkinManager.instance.IsDefault(data)) { defaultButton = itemScript; }
                 itemScript.Init(data);
@@ -189,7 +186,7 @@ public sealed class SGInventoryPage : InventoryPage
         }
     }
 
-    private void UpdateRewardButtonAnimator(int a)
+    private void UpdateRewardButtonAnimator(int currency)
     {
         if (_rewardedButtonBumpAnimator.isActiveAndEnabled)
         {
