@@ -99,7 +99,6 @@ namespace TORDATRA.TelbetorStarterKit
 
                 var bossManager = BossManager.instance;
                 var currentBossCountToUnlock = bossManager.currentBossCountToUnlock;
-                var index = BossManager.currentBossIndex;
                 var currentProgression = bossManager.ComputeCurrentProgression(numberBossesFought);
 
                 currentProgression = Mathf.Min(currentProgression, currentBossCountToUnlock);
@@ -114,7 +113,7 @@ namespace TORDATRA.TelbetorStarterKit
                     _claimCanvas.interactable = true;
                 }
                 _claimCanvas.alpha = _claimCanvas.interactable ? 1f : .5f;
-                _isRewardAvailable = _claimCanvas.interactable ? true : false;
+                _isRewardAvailable = _claimCanvas.interactable;
 
                 onUnlockProgress?.Invoke();
             }
