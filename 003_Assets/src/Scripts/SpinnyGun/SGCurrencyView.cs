@@ -177,7 +177,6 @@ public sealed class SGCurrencyView : View
 
         var position = _missionPage.GetGlobalRewardCoinPosition();
 
-        bool shouldIncreaseCount = StatsManager.instance.preventDisplayUpdate;
         SpawnAndMoveCoins(missionReward.Rewards[0].CurrencyReward, position);
     }
 
@@ -188,11 +187,8 @@ public sealed class SGCurrencyView : View
             _achievementPage = (SGAchievementsPage)FindObjectOfType(typeof(SGAchievementsPage));
         }
 
-        int width = Screen.width / 2;
-        int height = Screen.height / 2;
         Vector3 position = _achievementPage.GetCoinOriginalPosition();
 
-        bool shouldIncreaseCount = StatsManager.instance.preventDisplayUpdate;
         SpawnAndMoveCoins(reward.CurrencyReward, position);
     }
 
@@ -200,13 +196,11 @@ public sealed class SGCurrencyView : View
     {
         if(!_bossFlag && streakCount > 1)
         {
-            bool shouldIncreaseCount = StatsManager.instance.preventDisplayUpdate;
             SpawnAndMoveCoins(1, target.position, true);
         }
 
         if(_bossFlag && target.hp == 0)
         {
-            bool shouldIncreaseCount = StatsManager.instance.preventDisplayUpdate;
             SpawnAndMoveCoins(_mode.bossReward, target.position, true);
         }
     }
