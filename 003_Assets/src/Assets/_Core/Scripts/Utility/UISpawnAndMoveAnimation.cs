@@ -52,11 +52,9 @@ public class UISpawnAndMoveAnimation : MonoBehaviour
     // position are passed in world space
     public void SpawnAndMove(int amount, Vector3 initialPosition, bool useCamera = false)
     {
-        var preventDisplayUpdate = StatsManager.instance.preventDisplayUpdate;
-
-        int smartAmount = amount <= _capNbrSpawnedObjects ? amount : _capNbrSpawnedObjects;
+        int spawnCount = amount <= _capNbrSpawnedObjects ? amount : _capNbrSpawnedObjects;
         
-        for (int i = 0; i < smartAmount; i++)
+        for (int i = 0; i < spawnCount; i++)
         {
             var spawnedObject = Spawn(initialPosition, useCamera);
             StartCoroutine(Move(spawnedObject, _destination));
