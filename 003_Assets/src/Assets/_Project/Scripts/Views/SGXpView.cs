@@ -40,7 +40,6 @@ public sealed class SGXpView : View
 
     private void ShowLevelRecapPopup()
     {
-        var popup = PopupView.GetPopup<SGLevelRecapPopup>();
         PopupView.ShowPopup<SGLevelRecapPopup>();
     }
 
