@@ -230,10 +230,10 @@ public partial class AchievementsPage : Page
                 skipped
             );
 
-            int index2 = index;
-            int index3 = i;
+            int itemIndex = index;
+            int achievementIndex = i;
             _achievementItems[index].skipButton().onClick.RemoveAllListeners();
-            _achievementItems[index].skipButton().onClick.AddListener(() => OnSkipItem(_achievementItems[index2], inProgressAchievements[index3].data, inProgressAchievements[index3].level));
+            _achievementItems[index].skipButton().onClick.AddListener(() => OnSkipItem(_achievementItems[itemIndex], inProgressAchievements[achievementIndex].data, inProgressAchievements[achievementIndex].level));
 
             if (_achievementItems[index].transform.parent != _inProgressContainer)
             {
