@@ -599,12 +599,11 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
             }
         }
 
-        var toIndex = randomIndex;
         Stage randomStage = availableStages[pickedValueIndex].Value;
 
         if (!overriding)
         {
-            selectedPool_PickedIndices.Add(toIndex);
+            selectedPool_PickedIndices.Add(randomIndex);
         }
         else
         {
