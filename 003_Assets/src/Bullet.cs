@@ -21,7 +21,7 @@ public class Bullet : PoolableItem {
         }
 
         void ComputeShots() {
-            bool finalAction = true;
+            bool allMissed = true;
             foreach(HitState hState in _hitList) {
                 if (hState._hitType == Bullet.HitType.Ally) {
                     Bullet.onCollision.Invoke(hState._hitType, hState._hitTarget);
@@ -30,11 +30,11 @@ public class Bullet : PoolableItem {
             }
             foreach (HitState hState in _hitList) {
                 if (hState._hitType == Bullet.HitType.Target) {
-                    finalAction = false;
+                    allMissed = false;
                     Bullet.onCollision.Invoke(hState._hitType, hState._hitTarget);
                 }
             }
-            if (finalAction) {
+            if (allMissed) {
                 Bullet.onCollision.Invoke(Bullet.HitType.Missed, null);
             }
         }
