@@ -5,10 +5,10 @@ using System;
 public class SGSettingsButtonHack : MonoBehaviour
 {
     void Awake () {
-        GetComponentInParent<PageView>().onPageFocused += SGSettingsButtonHack_onElementFocused;
+        GetComponentInParent<PageView>().onPageFocused += PageView_onPageFocused;
     }
 
-    void SGSettingsButtonHack_onElementFocused (Page page)
+    void PageView_onPageFocused (Page page)
     {
         gameObject.SetActive(page.id.Equals("HomePage"));
     }
