@@ -63,7 +63,7 @@ public class FooterButtonManager : MonoBehaviour
 		SpinnyGunMode.onPlayInitialization -= SpinnyGunMode_OnPlay;
 	}
 
-	private IEnumerator LerpCanvas(float target, float durationToLerp)
+	private IEnumerator LerpCanvas(float target, float duration)
 	{
 		if (target <= 0)
         {
@@ -71,7 +71,6 @@ public class FooterButtonManager : MonoBehaviour
         }
 
 		float current = _canvasGroup.alpha;
-		float duration = durationToLerp;
 		float t = 0;
 		while (t < duration)
         {
