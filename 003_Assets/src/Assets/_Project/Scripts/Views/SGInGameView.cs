@@ -239,11 +239,11 @@ namespace SpinnyGun
             }
         }
 
-        private void SpinnyGunMode_onEnterFever(int fieverLevel)
+        private void SpinnyGunMode_onEnterFever(int streak)
         {
         }
 
-        private void SpinnyGunMode_onExitFever(int fieverLevel)
+        private void SpinnyGunMode_onExitFever(int streak)
         {
             message.gameObject.SetActive(false);
             message.color = Color.white;
