@@ -58,22 +58,22 @@ public class SGDailyGiftItem : DailyGiftItem
             _dayText.text = string.Format(text, day);
         }
 
-        CurrencyReward currencyReward = null;
+        CurrencyReward currencyReward = reward as CurrencyReward;
 
         if (_currencyText != null)
         {
-            if ((currencyReward = reward as CurrencyReward) != null)
+            if (currencyReward != null)
             {
                 _currencyText.text = "+ " + currencyReward.amount;
                 _currencyReward = currencyReward.amount;
             }
         }
 
-        SGSecretGiftReward secretGiftReward;
+        SGSecretGiftReward secretGiftReward = reward as SGSecretGiftReward;
 
         if (_currencyText != null)
         {
-            if ((secretGiftReward = reward as SGSecretGiftReward) != null)
+            if (secretGiftReward != null)
             {
                 _currencyText.text = "+ " + secretGiftReward.amount;
                 _currencyReward = secretGiftReward.amount;
