@@ -96,7 +96,7 @@ public partial class AchievementsPage : Page
         _completedSection.sizeDelta = new Vector2(_movingSections.rect.width, _completedSection.sizeDelta.y);
         _inProgressContainer.localPosition = new Vector3(_inProgressContainer.localPosition.x, 0, _inProgressContainer.localPosition.z);
         _completedContainer.localPosition = new Vector3(_completedContainer.localPosition.x, 0, _completedContainer.localPosition.z);
-        bool isInProgressTabActive = _movingSections.localPosition.x < 0 ? false : true;
+        bool isInProgressTabActive = _movingSections.localPosition.x >= 0;
         AdaptTabsButtons(isInProgressTabActive);
 
         ReorderAchievementsByCompletion();
@@ -319,19 +319,19 @@ public partial class AchievementsPage : Page
         
     }
     
-    protected virtual IEnumerator MoveTab(bool goToCompleted)
+    protected virtual IEnumerator MoveTab(bool goToInProgress)
     {
         Vector2 viewportPosition = _movingSections.localPosition;
         var viewportTarget = viewportPosition.x < 0 ? 0 : -_movingSections.rect.width;
-        if (viewportTarget == 0 && goToCompleted == false)
+        if (viewportTarget == 0 && goToInProgress == false)
         {
             yield break;
         }
-        else if (viewportTarget < 0 && goToCompleted == true)
+        else if (viewportTarget < 0 && goToInProgress == true)
         {
             yield break;
         }
-        AdaptTabsButtons(goToCompleted);
+        AdaptTabsButtons(goToInProgress);
 
         for (float t = 0; t < 1 - Mathf.Epsilon; t += Time.unscaledDeltaTime / 0.3f)
         {
