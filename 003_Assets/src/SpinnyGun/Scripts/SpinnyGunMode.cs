@@ -662,8 +662,8 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
             _track.ApplySpeedToTargets(newSpeed);
 
             
-            float tPhaseContinuity = curPhase.GetDuration();
-            while (tPhaseContinuity >= 0  )
+            float phaseTimeLeft = curPhase.GetDuration();
+            while (phaseTimeLeft >= 0  )
             {
                 if (_bossHitFlag)
                 {
@@ -674,7 +674,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
 
                     _track.ApplySpeedToTargets(newSpeed);
                 }
-                else if (tPhaseContinuity <= 0.5f)
+                else if (phaseTimeLeft <= 0.5f)
                 {
                     //Lerp into next phase
                     float futureSpeed = ( phaseIndex+1 >= bossStage.phases.Length ) ? 
@@ -685,13 +685,13 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
                     {
                         futureSpeed *= -1;
                     }
-                    float newSpeedVal = Mathf.Lerp( futureSpeed, newSpeed,  tPhaseContinuity / 0.5f);
+                    float newSpeedVal = Mathf.Lerp( futureSpeed, newSpeed,  phaseTimeLeft / 0.5f);
 
                     _track.ApplySpeedToTargets(newSpeedVal);
                 }
                 
                 yield return null;
-                tPhaseContinuity -= Time.deltaTime;
+                phaseTimeLeft -= Time.deltaTime;
             }
 
             phaseIndex ++;
