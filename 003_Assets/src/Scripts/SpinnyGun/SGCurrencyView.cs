@@ -309,7 +309,6 @@ public sealed class SGCurrencyView : View
     /// </summary>
     public void OpenPopup()
     {
-        SGShopPopup popup = (SGShopPopup)PopupView.GetPopup<SGShopPopup>();
         PopupView.ShowPopup<SGShopPopup>();
     }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MonetizationManager = TORDATRA.TelbetorStarterKit.InApp.IapManager;
 using IapType = TORDATRA.TelbetorStarterKit.InApp.IapType;
 
 public class ShopItemsContainer : MonoBehaviour
